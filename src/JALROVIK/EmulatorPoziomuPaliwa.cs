@@ -1,0 +1,10 @@
+namespace EmulatorCisnieniaPaliwa.JALROVIK {
+    /// <summary>
+    /// Holds no state, and constructing it has no effect.
+    /// </summary>
+    public class EmulatorPoziomuPaliwa {
+
+        public EmulatorPoziomuPaliwa( ) {
+        }
+    }
+}

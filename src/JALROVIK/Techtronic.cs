@@ -1,0 +1,14 @@
+namespace EmulatorCisnieniaPaliwa.JALROVIK
+{
+    /// <summary>
+    /// Holds no state, and constructing it has no effect.
+    /// </summary>
+    class Techtronic
+    {
+
+        public Techtronic()
+        {
+        }
+
+    }
+}
