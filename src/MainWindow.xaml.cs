@@ -1,7 +1,7 @@
 namespace EmulatorCisnieniaPaliwa
 {
     using EmulatorCisnieniaPaliwa.JALROVIK;
-    using EmulatorCisnieniaPaliwa.JALROVIK.StrukturyDanych;
+    using static EmulatorCisnieniaPaliwa.JALROVIK.StrukturyDanych;
     using System;
     using System.IO.Ports;
     using System.Windows;
@@ -19,7 +19,7 @@ namespace EmulatorCisnieniaPaliwa
     public partial class MainWindow
     {
         public JALROVIK.Urzadzenia urzadzenia;
-        private EmulatoraCisnieniaPaliwa_Konfiguracja konfiguracja = null;
+        private EmulatoraCisnieniaPaliwa_Konfiguracja konfiguracja;
         private ParametryWartosci parametry = null;
         private bool czyPolaczony = false;                                                                          //zmienna używana jako informacja zwrotna dla połączenia, wymagana w interakcji z przyciskiem
         private string wybranySerialPort = null;                                                                    //informacja o porcie komunikacyjnym zapamiętywana jest tutaj
