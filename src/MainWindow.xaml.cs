@@ -263,9 +263,7 @@ namespace EmulatorCisnieniaPaliwa
                         break;
                     case ETAPY_KALIBRACJI.ETAP3:
                         progressKalibracjaPompy.Value = postepEtapu;
-                        // Unlike the other stages, no ": " separator is added here, so the
-                        // resource text itself must end with one.
-                        labelKalibracjaPompy.Content = Resources["pumpCalibration"] + postepEtapu.ToString() + " % ";
+                        labelKalibracjaPompy.Content = Resources["pumpCalibration"] + ": " + postepEtapu.ToString() + "%";
                         if (postepEtapu == 100)
                         {
                             imageKalibracjaPompy.Source = new System.Windows.Media.Imaging.BitmapImage(new
@@ -644,7 +642,7 @@ namespace EmulatorCisnieniaPaliwa
                 mouseDown = false;
                 if (urzadzenia != null)
                 {
-                    // The slider range 0–255 fits a byte; the double is truncated toward zero.
+                    // The slider range 1–100 fits a byte; the double is truncated toward zero.
                     urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.konfiguracja.dzielnikRpm = (byte)sb.Value;
                     urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.UstawNowaKonfiguracje();
                 }
@@ -766,8 +764,6 @@ namespace EmulatorCisnieniaPaliwa
                 mouseDown = false;
                 if (urzadzenia != null)
                 {
-                    // The requested pressure is stored as ushort, but the slider still caps it at
-                    // 255.
                     urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.konfiguracja.cisnienieZadane = (ushort)sb.Value;
                     urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.UstawNowaKonfiguracje();
                 }
