@@ -355,7 +355,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                         break;
                     }
                 }
-            } else if (calaRamka[bajtDlugosciRamki] < 9) {
+            } else if (calaRamka[bajtDlugosciRamki] < 10) {
                 calaRamka = new byte[0];
             }
         }
