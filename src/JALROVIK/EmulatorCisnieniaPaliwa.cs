@@ -399,7 +399,13 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
         {
             parametryBiezaceRamka = funkcjeWspolne.ZTablicyDanychDoStruktury<StrukturyDanych.__EmulatoraCisnieniaPaliwa_ParametryBiezaceRamka>(dane);
             OdbiorParametrowBiezacych(parametryBiezaceRamka);
-            if (czyKalibracja) Kalibracja();
+            // Calibration is possible only on petrol, so the valve switching on (LPG) aborts it.
+            if (czyKalibracja && parametryBiezaceRamka.zawor == 1)
+            {
+                ZakonczKalibracje();
+                ZalaczenieZaworu(true);
+            }
+            else if (czyKalibracja) Kalibracja();
         }
 
 
