@@ -253,18 +253,24 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
             // are accepted.
             int urzadzenieRamkiSystemkow = 1;
 
-            iloscBajtowPrzychodzacych = serialPort.BytesToRead;
+            // Rozlacz can close the port on another thread after the IsOpen check; the tick then
+            // ends as if the port had been closed before it.
+            try {
+                iloscBajtowPrzychodzacych = serialPort.BytesToRead;
 
-            // With 10 or more bytes already buffered, the tick goes on even when nothing new
-            // arrived. This drains a backlog one frame per tick.
-            if (iloscBajtowPrzychodzacych == 0 && calaRamka.Length < 10) {
+                // With 10 or more bytes already buffered, the tick goes on even when nothing new
+                // arrived. This drains a backlog one frame per tick.
+                if (iloscBajtowPrzychodzacych == 0 && calaRamka.Length < 10) {
+                    return;
+                }
+
+                wszystkieBajty += iloscBajtowPrzychodzacych;
+
+                odebraneBajty = new byte[iloscBajtowPrzychodzacych];
+                serialPort.Read(odebraneBajty, 0, iloscBajtowPrzychodzacych);
+            } catch (InvalidOperationException) {
                 return;
             }
-
-            wszystkieBajty += iloscBajtowPrzychodzacych;
-
-            odebraneBajty = new byte[iloscBajtowPrzychodzacych];
-            serialPort.Read(odebraneBajty, 0, iloscBajtowPrzychodzacych);
 
             //z kazdym odbiorem dodajemy nowa czesc do ramki
             if (calaRamka == null) {

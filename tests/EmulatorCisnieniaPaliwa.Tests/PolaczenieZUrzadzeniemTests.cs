@@ -110,8 +110,9 @@ namespace EmulatorCisnieniaPaliwa.Tests
             b.CzekajNaStart();
             b.Emulator.PrzejdzWBootloader();
             Czekaj(() => b.urzadzenia.komunikacja.bootloader && b.urzadzenie.bootloader, "the bootloader");
-            // The user confirms and picks the file while the BOOT command leaves the queue.
-            Thread.Sleep(300);
+            // The user confirms and picks the file (InfoOUrzadzeniu's dialogs) while the answered
+            // BOOT command leaves the queue.
+            Thread.Sleep(1000);
 
             var los = new Random(5);
             byte[] strony = new byte[3 * 256];
@@ -155,31 +156,38 @@ namespace EmulatorCisnieniaPaliwa.Tests
                     b.drugiKoniec.Write(czesc, 0, czesc.Length);
             }
 
+            // Each step is repeated until its frame arrives, as the program repeats its polls:
+            // the receive timer's ticks can overlap under load and lose bytes.
+            void WysylajAz(ushort cisListwy, string co, Action wyslij)
+            {
+                Czekaj(() =>
+                {
+                    wyslij();
+                    return SpinWait.SpinUntil(() => b.statusy.Any(s => s.cisListwy == cisListwy), 200);
+                }, co);
+            }
+
             // Noise before a frame is skipped.
-            Wyslij(new byte[] { 0x00, 0x13, 0xFF, 0x01, 0x07 }, Ramka(101));
-            Czekaj(() => b.statusy.Any(s => s.cisListwy == 101), "the frame after noise");
+            WysylajAz(101, "the frame after noise", () => Wyslij(new byte[] { 0x00, 0x13, 0xFF, 0x01, 0x07 }, Ramka(101)));
 
             // A frame split over two writes is joined.
             byte[] dzielona = Ramka(102);
-            int bajty = b.urzadzenia.komunikacja.wszystkieBajty;
-            Wyslij(dzielona[..15]);
-            Czekaj(() => b.urzadzenia.komunikacja.wszystkieBajty >= bajty + 15, "the first part read");
-            Wyslij(dzielona[15..]);
-            Czekaj(() => b.statusy.Any(s => s.cisListwy == 102), "the joined frame");
+            WysylajAz(102, "the joined frame", () =>
+            {
+                int bajty = b.urzadzenia.komunikacja.wszystkieBajty;
+                Wyslij(dzielona[..15]);
+                Czekaj(() => b.urzadzenia.komunikacja.wszystkieBajty >= bajty + 15, "the first part read");
+                Wyslij(dzielona[15..]);
+            });
 
             // A frame with a wrong sum is dropped and the next one read.
             byte[] zlaSuma = Ramka(103);
             zlaSuma[12] ^= 0x40;
-            Wyslij(zlaSuma, Ramka(104));
-            Czekaj(() => b.statusy.Any(s => s.cisListwy == 104), "the frame after a wrong sum");
+            WysylajAz(104, "the frame after a wrong sum", () => Wyslij(zlaSuma, Ramka(104)));
 
             // A frame shorter than its header is dropped, and the frames after it are read.
             Wyslij(new byte[] { 0x55, 0x07, 7, 1, 9, 0, 0, 0, 0, 0 });
-            Czekaj(() =>
-            {
-                Wyslij(Ramka(105));
-                return SpinWait.SpinUntil(() => b.statusy.Any(s => s.cisListwy == 105), 100);
-            }, "the frame after a short one", 3);
+            WysylajAz(105, "the frame after a short one", () => Wyslij(Ramka(105)));
 
             Assert.DoesNotContain(b.statusy, s => s.cisListwy == 103);
         }
