@@ -113,10 +113,15 @@ namespace EmulatorCisnieniaPaliwa.Stubs
                 if (bufor.Count < 10)
                     return null;
                 int dlugosc = bufor[4] | (bufor[5] << 8);
-                if (dlugosc >= 10 && bufor.Count < dlugosc)
+                if (dlugosc < 10)
+                {
+                    bufor.RemoveAt(0);
+                    continue;
+                }
+                if (bufor.Count < dlugosc)
                     return null;
-                byte[] ramka = dlugosc >= 10 ? bufor.GetRange(0, dlugosc).ToArray() : null;
-                if (ramka == null || !funkcjeWspolne.sprawdzSume(ramka))
+                byte[] ramka = bufor.GetRange(0, dlugosc).ToArray();
+                if (!funkcjeWspolne.sprawdzSume(ramka))
                 {
                     bufor.RemoveAt(0);
                     continue;
