@@ -67,10 +67,8 @@ namespace EmulatorCisnieniaPaliwa.Tests
             Czekaj(() => b.urzadzenie.konfiguracja.dzielnikRpm == 7 && b.urzadzenie.konfiguracja.cisnienieZadane == 800, "the new settings");
             Assert.Equal(b.Emulator.konfiguracja.ToBytes(), b.urzadzenie.konfiguracja.ToBytes());
 
-            int przed = b.konfiguracje;
             b.Emulator.konfiguracja = default;
-            b.Emulator.PytanieOKonfiguracje();
-            Czekaj(() => b.konfiguracje > przed, "the settings read back");
+            b.CzytajKonfiguracje();
             Assert.Equal(7, b.Emulator.konfiguracja.dzielnikRpm);
             Assert.Equal(800, b.Emulator.konfiguracja.cisnienieZadane);
         }
@@ -84,10 +82,8 @@ namespace EmulatorCisnieniaPaliwa.Tests
             b.Emulator.UstawNowaKonfiguracje();
             Czekaj(() => b.urzadzenie.konfiguracja.czuloscPompy == 99, "the changed setting");
 
-            int przed = b.konfiguracje;
             b.Emulator.UstawieniaDomyslne();
-            b.Emulator.PytanieOKonfiguracje();
-            Czekaj(() => b.konfiguracje > przed, "the settings read back");
+            b.CzytajKonfiguracje();
             Assert.Equal(50, b.Emulator.konfiguracja.czuloscPompy);
             Assert.Equal(b.urzadzenie.konfiguracja.ToBytes(), b.Emulator.konfiguracja.ToBytes());
         }

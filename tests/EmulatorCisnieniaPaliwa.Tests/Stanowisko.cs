@@ -75,6 +75,16 @@ namespace EmulatorCisnieniaPaliwa.Tests
             Czekaj(() => Emulator.infoOsoftware.program_major != 0, "the start sequence");
         }
 
+        /// <summary>
+        /// PytanieOKonfiguracje, then the OdbiorKonfiguracji that its reply raises.
+        /// </summary>
+        public void CzytajKonfiguracje()
+        {
+            int przed = konfiguracje;
+            Emulator.PytanieOKonfiguracje();
+            Czekaj(() => konfiguracje > przed, "the settings read back");
+        }
+
         public static void Czekaj(Func<bool> warunek, string co, int sekundy = 10)
         {
             Assert.True(SpinWait.SpinUntil(warunek, TimeSpan.FromSeconds(sekundy)), "timed out waiting for " + co);
