@@ -346,6 +346,8 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
                 komunikacja.bootloader = false;
                 komunikacja.czyOdebrany = true;
 
+                // The answered RESET leaves the queue before HWINFO is asked for.
+                komunikacja.czyscKolejkeRozkazow();
                 PytanieOUrzadzenie();
 
             }

@@ -126,6 +126,22 @@ namespace EmulatorCisnieniaPaliwa.Tests
             Assert.False(b.urzadzenie.bootloader);
         }
 
+        [Fact]
+        public void PowrotZBootloaderaBezWgrywaniaWznawiaOdczyty()
+        {
+            using var b = new Stanowisko().Polacz();
+            b.CzekajNaStart();
+            b.Emulator.PrzejdzWBootloader();
+            Czekaj(() => b.urzadzenia.komunikacja.bootloader && b.urzadzenie.bootloader, "the bootloader");
+            // The user answers No in InfoOUrzadzeniu's dialog.
+            Thread.Sleep(1000);
+
+            b.Emulator.PrzejdzWProgram();
+            Czekaj(() => !b.urzadzenia.komunikacja.bootloader && !b.urzadzenie.bootloader, "the program");
+            int przed = b.statusy.Count;
+            Czekaj(() => b.statusy.Count > przed + 2, "new status frames");
+        }
+
         private static string Obraz(byte[] strony)
         {
             string plik = Path.GetTempFileName();
