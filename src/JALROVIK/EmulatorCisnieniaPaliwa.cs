@@ -646,8 +646,8 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
         private void DopasowanieMinMax()
         {
 
-            // After these clamps pwmMin >= 250 and pwmMax <= 750, so the ushort subtractions that
-            // follow cannot wrap.
+            // After these clamps pwmMin >= 250 and pwmMax <= 750; pwmMin can still be above 750 when the
+            // whole range was there.
             if (kalibracjaPompy.pwmMin < PWM_MIN)
             {
                 kalibracjaPompy.pwmMin = PWM_MIN;
@@ -674,9 +674,9 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
             ushort delta = (ushort)(DELTA_MIN - roznica);
 
 
-            // The widening goes toward the side with more room, so the result stays inside
-            // 250..750, because the window itself is exactly 500 wide.
-            if ((ushort)(kalibracjaPompy.pwmMin - PWM_MIN) > (ushort)(PWM_MAX - kalibracjaPompy.pwmMax))
+            // The widening goes toward the side with more room. The result stays inside 250..750
+            // unless min was above 750: then max stays there, 800/800 becomes 550/800.
+            if (kalibracjaPompy.pwmMin - PWM_MIN > PWM_MAX - kalibracjaPompy.pwmMax)
             {
                 kalibracjaPompy.pwmMin -= delta;
             }
