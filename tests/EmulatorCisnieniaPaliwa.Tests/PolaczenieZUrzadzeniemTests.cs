@@ -104,11 +104,7 @@ namespace EmulatorCisnieniaPaliwa.Tests
         {
             using var b = new Stanowisko().Polacz();
             b.CzekajNaStart();
-            b.Emulator.PrzejdzWBootloader();
-            Czekaj(() => b.urzadzenia.komunikacja.bootloader && b.urzadzenie.bootloader, "the bootloader");
-            // The user confirms and picks the file (InfoOUrzadzeniu's dialogs) while the answered
-            // BOOT command leaves the queue.
-            Thread.Sleep(1000);
+            b.WejdzWBootloader();
 
             var los = new Random(5);
             byte[] strony = new byte[3 * 256];
@@ -131,10 +127,7 @@ namespace EmulatorCisnieniaPaliwa.Tests
         {
             using var b = new Stanowisko().Polacz();
             b.CzekajNaStart();
-            b.Emulator.PrzejdzWBootloader();
-            Czekaj(() => b.urzadzenia.komunikacja.bootloader && b.urzadzenie.bootloader, "the bootloader");
-            // The user answers No in InfoOUrzadzeniu's dialog.
-            Thread.Sleep(1000);
+            b.WejdzWBootloader();
 
             b.Emulator.PrzejdzWProgram();
             Czekaj(() => !b.urzadzenia.komunikacja.bootloader && !b.urzadzenie.bootloader, "the program");

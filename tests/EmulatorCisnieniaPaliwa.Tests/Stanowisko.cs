@@ -76,6 +76,17 @@ namespace EmulatorCisnieniaPaliwa.Tests
         }
 
         /// <summary>
+        /// PrzejdzWBootloader as InfoOUrzadzeniu's upload button calls it, the bootloader on both
+        /// sides, then 1 s for the user's dialogs while the answered BOOT command leaves the queue.
+        /// </summary>
+        public void WejdzWBootloader()
+        {
+            Emulator.PrzejdzWBootloader();
+            Czekaj(() => urzadzenia.komunikacja.bootloader && urzadzenie.bootloader, "the bootloader");
+            Thread.Sleep(1000);
+        }
+
+        /// <summary>
         /// PytanieOKonfiguracje, then the OdbiorKonfiguracji that its reply raises.
         /// </summary>
         public void CzytajKonfiguracje()
