@@ -646,8 +646,8 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
         private void DopasowanieMinMax()
         {
 
-            // After these clamps pwmMin >= 250 and pwmMax <= 750; pwmMin can still be above 750 when the
-            // whole range was there.
+            // After these clamps pwmMin >= 250 and pwmMax <= 750; pwmMin can still be above 750
+            // when the whole range was there.
             if (kalibracjaPompy.pwmMin < PWM_MIN)
             {
                 kalibracjaPompy.pwmMin = PWM_MIN;
