@@ -646,11 +646,15 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
         private void DopasowanieMinMax()
         {
 
-            // After these clamps pwmMin >= 250 and pwmMax <= 750; pwmMin can still be above 750
-            // when the whole range was there.
+            // After these clamps pwmMin lies inside 250..750 and pwmMax is at most 750.
             if (kalibracjaPompy.pwmMin < PWM_MIN)
             {
                 kalibracjaPompy.pwmMin = PWM_MIN;
+            }
+
+            if (kalibracjaPompy.pwmMin > PWM_MAX)
+            {
+                kalibracjaPompy.pwmMin = PWM_MAX;
             }
 
             if (kalibracjaPompy.pwmMax > PWM_MAX)
@@ -658,8 +662,8 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
                 kalibracjaPompy.pwmMax = PWM_MAX;
             }
 
-            // When the whole range was above PWM_MAX, max is raised to min. The widening below
-            // then moves min down, for example from 750/750 to 500/750.
+            // When the whole range was below PWM_MIN, max is raised to min. The widening below
+            // then moves max up, for example from 250/250 to 250/500.
             if (kalibracjaPompy.pwmMax < kalibracjaPompy.pwmMin)
             {
                 kalibracjaPompy.pwmMax = kalibracjaPompy.pwmMin;
@@ -674,8 +678,8 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
             ushort delta = (ushort)(DELTA_MIN - roznica);
 
 
-            // The widening goes toward the side with more room. The result stays inside 250..750
-            // unless min was above 750: then max stays there, 800/800 becomes 550/800.
+            // The widening goes toward the side with more room, so the result stays inside
+            // 250..750: 750/750 becomes 500/750.
             if (kalibracjaPompy.pwmMin - PWM_MIN > PWM_MAX - kalibracjaPompy.pwmMax)
             {
                 kalibracjaPompy.pwmMin -= delta;

@@ -66,9 +66,9 @@ namespace EmulatorCisnieniaPaliwa.Tests
         [InlineData(100, 200, 192, 949)]
         // Wide enough: 300..600 stays, slope 375 / 300 = 1.25, offset 675 - 750 + 1024.
         [InlineData(300, 600, 160, 949)]
-        // Wholly above 750: max is raised to min, 800..800, then widened downward to 550..800,
-        // slope 1.5, offset 675 - 1200 + 1024.
-        [InlineData(800, 900, 192, 499)]
+        // Wholly above 750: both ends clamped to 750, then widened downward to 500..750,
+        // slope 1.5, offset 675 - 1125 + 1024.
+        [InlineData(800, 900, 192, 574)]
         public void DopasowanieMinMaxPoszerzaZakresPwm(int pwmOd, int pwmDo, int mPompy, int offsetPompy)
         {
             using var b = KalibracjaNaPostoju(pwmOd, pwmDo);
