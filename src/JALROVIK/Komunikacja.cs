@@ -84,7 +84,9 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
         }
 
         public void DodajDoKolejkiRozkazow(byte[] dane) {
-            kolejkaRozkazow.Add(dane);
+            lock (kolejkaRozkazow) {
+                kolejkaRozkazow.Add(dane);
+            }
         }
 
         /// <summary>
@@ -92,84 +94,86 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
         /// Otherwise queued commands are sent one at a time and resent until answered.
         /// </summary>
         void CiagleWysylanie(Object state) {
-            if (kolejkaRozkazow.Count == 1 && !bootloader) {
-                byte[] tempRozkaz = kolejkaRozkazow[0];
+            lock (kolejkaRozkazow) {
+                if (kolejkaRozkazow.Count == 1 && !bootloader) {
+                    byte[] tempRozkaz = kolejkaRozkazow[0];
 
-                try {
-                    serialPort.Write(tempRozkaz, 0, tempRozkaz.Length);
-                } catch (Exception e) {
-                    ZmianaStatusuPolaczenia(false);
-                    timerOdczytBuffora.Dispose();
-                    timerWysylanie.Dispose();
-                }
-                iloscWyslanychRamek++;
-                wyslane++;
-            } else {
-                // WyslijRozkaz sets czyPierwszy, so a new command goes out on the next tick
-                // without waiting. It stays in slot 1 until an answer is seen.
-                if (czyPierwszy) {
-                    byte[] tempRozkaz = kolejkaRozkazow[1];
                     try {
                         serialPort.Write(tempRozkaz, 0, tempRozkaz.Length);
-                        czyWyslany = true;
-                        czyOdebrany = false;
-                        czyPierwszy = false;
-                    } catch (Exception e){   
+                    } catch (Exception e) {
                         ZmianaStatusuPolaczenia(false);
                         timerOdczytBuffora.Dispose();
                         timerWysylanie.Dispose();
                     }
                     iloscWyslanychRamek++;
+                    wyslane++;
                 } else {
-                    if (czyWyslany && kolejkaRozkazow.Count > 1) {
-                        // In flash mode each packet is written only once czyFlashDotarl is true
-                        // again. It is then removed at once and never retried. flash is cleared
-                        // when only slot 0 remains.
-                        if (flash) {
-                            if (czyFlashDotarl) {
-                                byte[] zestakuclinepomoc = kolejkaRozkazow[1];
-                                try {
-                                    czyFlashDotarl = false;
-                                    serialPort.Write(zestakuclinepomoc, 0, zestakuclinepomoc.Length);
-                                    kolejkaRozkazow.RemoveAt(1);
-                                    if (kolejkaRozkazow.Count == 1)
-                                        flash = false;
-                                } catch (Exception e) {
+                    // WyslijRozkaz sets czyPierwszy, so a new command goes out on the next tick
+                    // without waiting. It stays in slot 1 until an answer is seen.
+                    if (czyPierwszy) {
+                        byte[] tempRozkaz = kolejkaRozkazow[1];
+                        try {
+                            serialPort.Write(tempRozkaz, 0, tempRozkaz.Length);
+                            czyWyslany = true;
+                            czyOdebrany = false;
+                            czyPierwszy = false;
+                        } catch (Exception e){   
+                            ZmianaStatusuPolaczenia(false);
+                            timerOdczytBuffora.Dispose();
+                            timerWysylanie.Dispose();
+                        }
+                        iloscWyslanychRamek++;
+                    } else {
+                        if (czyWyslany && kolejkaRozkazow.Count > 1) {
+                            // In flash mode each packet is written only once czyFlashDotarl is true
+                            // again. It is then removed at once and never retried. flash is cleared
+                            // when only slot 0 remains.
+                            if (flash) {
+                                if (czyFlashDotarl) {
+                                    byte[] zestakuclinepomoc = kolejkaRozkazow[1];
+                                    try {
+                                        czyFlashDotarl = false;
+                                        serialPort.Write(zestakuclinepomoc, 0, zestakuclinepomoc.Length);
+                                        kolejkaRozkazow.RemoveAt(1);
+                                        if (kolejkaRozkazow.Count == 1)
+                                            flash = false;
+                                    } catch (Exception e) {
 
+                                    }
                                 }
-                            }
-                        } else {
-                            bool czyWysylac = false;
-                            // licznik counts 40 ms ticks, so 30 ticks is about 1.2 s. An answer
-                            // within that time drops the answered command and sends the next one.
-                            // No answer resends the same command.
-                            licznik++;
-                            // wysylanie ramki z samym naglowkiem ram daje czesty okres odpowiedzi, chcemy i tak zeby dotarla
-                            if (licznik <= 30 && !czyOdebrany) {
-                                return;
-                            } else if (licznik <= 30 && czyOdebrany) {
-                                licznik = 0;
-                                kolejkaRozkazow.RemoveAt(1);
-                                czyWysylac = true;
-                            } else if (licznik > 30 && !czyOdebrany) {
-                                czyWysylac = true;
-                                licznik = 0;
-                            }
-                            // After the removal above the queue may hold only slot 0, in which
-                            // case nothing is sent here.
-                            if (kolejkaRozkazow.Count > 1 & czyWysylac) {
-                                byte[] tempRozkaz = kolejkaRozkazow[1];
-                                try {
-                                    czyWysylac = false;
-                                    czyOdebrany = false;
-                                    czyWyslany = true;
-                                    serialPort.Write(tempRozkaz, 0, tempRozkaz.Length);
-                                } catch (Exception e) {
-                                    ZmianaStatusuPolaczenia(false);
-                                    timerOdczytBuffora.Dispose();
-                                    timerWysylanie.Dispose();
+                            } else {
+                                bool czyWysylac = false;
+                                // licznik counts 40 ms ticks, so 30 ticks is about 1.2 s. An answer
+                                // within that time drops the answered command and sends the next one.
+                                // No answer resends the same command.
+                                licznik++;
+                                // wysylanie ramki z samym naglowkiem ram daje czesty okres odpowiedzi, chcemy i tak zeby dotarla
+                                if (licznik <= 30 && !czyOdebrany) {
+                                    return;
+                                } else if (licznik <= 30 && czyOdebrany) {
+                                    licznik = 0;
+                                    kolejkaRozkazow.RemoveAt(1);
+                                    czyWysylac = true;
+                                } else if (licznik > 30 && !czyOdebrany) {
+                                    czyWysylac = true;
+                                    licznik = 0;
                                 }
-                                iloscWyslanychRamek++;
+                                // After the removal above the queue may hold only slot 0, in which
+                                // case nothing is sent here.
+                                if (kolejkaRozkazow.Count > 1 & czyWysylac) {
+                                    byte[] tempRozkaz = kolejkaRozkazow[1];
+                                    try {
+                                        czyWysylac = false;
+                                        czyOdebrany = false;
+                                        czyWyslany = true;
+                                        serialPort.Write(tempRozkaz, 0, tempRozkaz.Length);
+                                    } catch (Exception e) {
+                                        ZmianaStatusuPolaczenia(false);
+                                        timerOdczytBuffora.Dispose();
+                                        timerWysylanie.Dispose();
+                                    }
+                                    iloscWyslanychRamek++;
+                                }
                             }
                         }
                     }
@@ -181,10 +185,12 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
         /// Drops every pending command but keeps slot 0.
         /// </summary>
         public void czyscKolejkeRozkazow() {
-            if (kolejkaRozkazow.Count == 1)
-                return;
-            else
-                kolejkaRozkazow.RemoveRange(1, kolejkaRozkazow.Count - 1);
+            lock (kolejkaRozkazow) {
+                if (kolejkaRozkazow.Count == 1)
+                    return;
+                else
+                    kolejkaRozkazow.RemoveRange(1, kolejkaRozkazow.Count - 1);
+            }
         }
 
         /// <summary>
@@ -396,9 +402,11 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
             wyslanaRamka = funkcjeWspolne.kodujDane(wyslanaRamka);
             wyslanaRamka[9] = funkcjeWspolne.zwrocSumeKontrolna(wyslanaRamka);
             
-            kolejkaRozkazow.Add(wyslanaRamka);
-            // Makes CiagleWysylanie send this command on its next tick.
-            czyPierwszy = true;
+            lock (kolejkaRozkazow) {
+                kolejkaRozkazow.Add(wyslanaRamka);
+                // Makes CiagleWysylanie send this command on its next tick.
+                czyPierwszy = true;
+            }
         }
 
         /// <summary>
@@ -420,7 +428,9 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
             wyslanaRamka = funkcjeWspolne.kodujDane(wyslanaRamka);
 
             wyslanaRamka[9] = funkcjeWspolne.zwrocSumeKontrolna(wyslanaRamka);
-            kolejkaRozkazow.Add(wyslanaRamka);
+            lock (kolejkaRozkazow) {
+                kolejkaRozkazow.Add(wyslanaRamka);
+            }
             
         }
 
@@ -451,8 +461,10 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
             byte[] ramka = naglowekRamki.ToBytes();
             naglowekRamki.suma = funkcjeWspolne.zwrocSumeKontrolna(ramka);
 
-            kolejkaRozkazow.Clear();
-            kolejkaRozkazow.Add(naglowekRamki.ToBytes());
+            lock (kolejkaRozkazow) {
+                kolejkaRozkazow.Clear();
+                kolejkaRozkazow.Add(naglowekRamki.ToBytes());
+            }
         }
 
         /// <summary>
