@@ -143,16 +143,19 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                                 }
                             } else {
                                 bool czyWysylac = false;
-                                // licznik counts 40 ms ticks, so 30 ticks is about 1.2 s. An answer
-                                // within that time drops the answered command and sends the next one.
-                                // No answer resends the same command.
+                                // licznik counts 40 ms ticks, so 30 ticks is about 1.2 s. An
+                                // answer drops the answered command and sends the next one. No
+                                // answer within that time resends the same command.
                                 licznik++;
                                 // wysylanie ramki z samym naglowkiem ram daje czesty okres odpowiedzi, chcemy i tak zeby dotarla
                                 if (licznik <= 30 && !czyOdebrany) {
                                     return;
-                                } else if (licznik <= 30 && czyOdebrany) {
+                                } else if (czyOdebrany) {
                                     licznik = 0;
                                     kolejkaRozkazow.RemoveAt(1);
+                                    // The answer is used up, so a command queued later without
+                                    // czyPierwszy waits for its own answer.
+                                    czyOdebrany = false;
                                     czyWysylac = true;
                                 } else if (licznik > 30 && !czyOdebrany) {
                                     czyWysylac = true;

@@ -71,6 +71,14 @@ namespace EmulatorCisnieniaPaliwa.Tests
             b.CzytajKonfiguracje();
             Assert.Equal(7, b.Emulator.konfiguracja.dzielnikRpm);
             Assert.Equal(800, b.Emulator.konfiguracja.cisnienieZadane);
+
+            // A setting queued with WyslijNastawe once the read is answered and polling is back.
+            int przed = b.statusy.Count;
+            Czekaj(() => b.statusy.Count > przed + 2, "polling after the read");
+            b.Emulator.konfiguracja.dzielnikRpm = 9;
+            b.urzadzenia.komunikacja.WyslijNastawe(NADAWCA_ODBIORCA.KOM_RAMKA_ID_EMU_PMP, ROZKAZ.KOM_RAMKA_ROZKAZ_KONFIG,
+                new byte[2].Concat(b.Emulator.konfiguracja.ToBytes()).ToArray());
+            Czekaj(() => b.urzadzenie.konfiguracja.dzielnikRpm == 9, "the setting sent with WyslijNastawe");
         }
 
         [Fact]
