@@ -126,8 +126,9 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                     } else {
                         if (czyWyslany && kolejkaRozkazow.Count > 1) {
                             // In flash mode each packet is written only once czyFlashDotarl is true
-                            // again. It is then removed at once and never retried. flash is cleared
-                            // when only slot 0 remains.
+                            // again. Once written it is removed at once and never resent; a failed
+                            // write leaves it for the next tick. flash is cleared when only slot 0
+                            // remains.
                             if (flash) {
                                 if (czyFlashDotarl) {
                                     byte[] zestakuclinepomoc = kolejkaRozkazow[1];
@@ -138,7 +139,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                                         if (kolejkaRozkazow.Count == 1)
                                             flash = false;
                                     } catch (Exception e) {
-
+                                        czyFlashDotarl = true;
                                     }
                                 }
                             } else {
