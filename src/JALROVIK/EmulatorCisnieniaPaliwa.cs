@@ -955,9 +955,9 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
                 {
                     return;
                 }
-                // Only whole pages are sent. Example: a 1000-byte image with 256-byte pages gives
-                // 3 pages, and the last 232 bytes are not sent.
-                iloscPaczek = dataFirmware.Length / wielkoscStrony;
+                // The last page is filled up with zeros. Example: a 1000-byte image with
+                // 256-byte pages gives 4 pages, the last holding 232 bytes and 24 zeros.
+                iloscPaczek = (dataFirmware.Length + wielkoscStrony - 1) / wielkoscStrony;
 
                 // The FLASH command without data is sent first and marked as the first flash
                 // frame; the pages follow in file order.
@@ -967,7 +967,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
                 {
                     int offset = (i * wielkoscStrony);
                     byte[] paczkaFirmware = new byte[wielkoscStrony];
-                    Array.Copy(dataFirmware, offset, paczkaFirmware, 0, wielkoscStrony);
+                    Array.Copy(dataFirmware, offset, paczkaFirmware, 0, Math.Min(wielkoscStrony, dataFirmware.Length - offset));
                     WgrajPaczkeFirmware(paczkaFirmware);
                 }
 

@@ -115,7 +115,7 @@ namespace EmulatorCisnieniaPaliwa.Tests
             b.WejdzWBootloader();
 
             var los = new Random(5);
-            byte[] strony = new byte[3 * 256];
+            byte[] strony = new byte[3 * 256 + 100];
             los.NextBytes(strony);
             byte[] zaDuze = new byte[(64 + 1) * 256];
             los.NextBytes(zaDuze);
@@ -126,7 +126,8 @@ namespace EmulatorCisnieniaPaliwa.Tests
             Czekaj(() => b.postepFlash.Contains(100), "100 % flashed");
             Czekaj(() => !b.urzadzenia.komunikacja.bootloader, "the RESET reply");
 
-            Assert.Equal(strony, b.urzadzenie.obraz.ToArray());
+            // The last, partial page is filled up with zeros.
+            Assert.Equal(strony.Concat(new byte[156]), b.urzadzenie.obraz);
             Assert.False(b.urzadzenie.bootloader);
         }
 
