@@ -139,70 +139,64 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
             public byte map;
             public byte rpm;
             public UInt16 dMapWtr;
-            private byte osiemBitow, _zawor, _pompa, _emulacja, _emulacjaWymuszona, _kalibracjaPompy, _kalibracja, _test;
+            private byte osiemBitow;
             public byte zawor {
                 get {
-                    // Each flag getter reads one bit of osiemBitow, from bit 0 (zawor) up to bit 6
-                    // (test). For example, 0x05 gives zawor 1, pompa 0 and emulacja 1.
-                    _zawor = (byte)(osiemBitow & 0x01);
-                    return _zawor;
+                    // Each flag reads and writes one bit of osiemBitow, from bit 0 (zawor) up to bit
+                    // 6 (test), so the struct stays as long as the frame. For example, 0x05 gives
+                    // zawor 1, pompa 0 and emulacja 1.
+                    return (byte)(osiemBitow & 0x01);
                 }
                 set {
-                    _zawor = value;
+                    osiemBitow = (byte)((osiemBitow & ~0x01) | (value & 0x01));
                 }
             }
             public byte pompa {
                 get {
-                    _pompa = (byte)((osiemBitow >> 1) & 0x01);
-                    return _pompa;
+                    return (byte)((osiemBitow >> 1) & 0x01);
                 }
                 set {
-                    _pompa = value;
+                    osiemBitow = (byte)((osiemBitow & ~(1 << 1)) | ((value & 0x01) << 1));
                 }
             }
             public byte emulacja {
                 get {
-                    _emulacja = (byte)((osiemBitow >> 2) & 0x01);
-                    return _emulacja;
+                    return (byte)((osiemBitow >> 2) & 0x01);
                 }
                 set {
-                    _emulacja = value;
+                    osiemBitow = (byte)((osiemBitow & ~(1 << 2)) | ((value & 0x01) << 2));
                 }
             }
             public byte emulacjaWymuszona {
                 get {
-                    _emulacjaWymuszona = (byte)((osiemBitow >> 3) & 0x01);
-                    return _emulacjaWymuszona;
+                    return (byte)((osiemBitow >> 3) & 0x01);
                 }
                 set {
-                    _emulacjaWymuszona = value;
+                    osiemBitow = (byte)((osiemBitow & ~(1 << 3)) | ((value & 0x01) << 3));
                 }
             }
             public byte kalibracjaPompy {
                 get {
-                    _kalibracjaPompy = (byte)((osiemBitow >> 4) & 0x01);
-                    return _kalibracjaPompy;
+                    return (byte)((osiemBitow >> 4) & 0x01);
                 }
                 set {
-                    _kalibracjaPompy = value;
+                    osiemBitow = (byte)((osiemBitow & ~(1 << 4)) | ((value & 0x01) << 4));
                 }
             }
             public byte kalibracja {
                 get {
-                    _kalibracja = (byte)((osiemBitow >> 5) & 0x01);
-                    return _kalibracja;
+                    return (byte)((osiemBitow >> 5) & 0x01);
                 }
                 set {
-                    _kalibracja = value;
+                    osiemBitow = (byte)((osiemBitow & ~(1 << 5)) | ((value & 0x01) << 5));
                 }
             }
             public byte test {
                 get {
-                    _test = (byte)((osiemBitow >> 6) & 0x01);
-                    return _test;
+                    return (byte)((osiemBitow >> 6) & 0x01);
                 }
                 set {
-                    _test = value;
+                    osiemBitow = (byte)((osiemBitow & ~(1 << 6)) | ((value & 0x01) << 6));
                 }
             }
 

@@ -204,12 +204,12 @@ namespace EmulatorCisnieniaPaliwa.Stubs
         }
 
         /// <summary>
-        /// The 21-byte status: the readings, then the flag byte (bit 0 valve, 2 emulation, 4 pump
-        /// calibration, 5 pressure calibration, 6 test) and 7 unused bytes.
+        /// The 14-byte status: the readings, then the flag byte (bit 0 valve, 2 emulation, 4 pump
+        /// calibration, 5 pressure calibration, 6 test).
         /// </summary>
         private byte[] Status()
         {
-            byte[] status = new byte[21];
+            byte[] status = new byte[14];
             BitConverter.TryWriteBytes(status.AsSpan(0), pwmWej);
             BitConverter.TryWriteBytes(status.AsSpan(2), pwmWyj);
             BitConverter.TryWriteBytes(status.AsSpan(4), cisListwy);

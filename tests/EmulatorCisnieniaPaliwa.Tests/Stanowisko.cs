@@ -107,7 +107,7 @@ namespace EmulatorCisnieniaPaliwa.Tests
         public static byte[] RamkaStatusu(ushort pwmWej = 0, ushort cisListwy = 0, ushort cisEmul = 0, byte wtr = 0,
             byte map = 0, byte rpm = 0, ushort dMapWtr = 0, byte flagi = 0)
         {
-            byte[] ramka = { 0x55, 0x07, 7, 1, 31, 0, 0, 0, 0x5A, 0, 0, 0, 0, 0, 0, 0, 0, 0, wtr, map, rpm, 0, 0, flagi, 0, 0, 0, 0, 0, 0, 0 };
+            byte[] ramka = { 0x55, 0x07, 7, 1, 24, 0, 0, 0, 0x5A, 0, 0, 0, 0, 0, 0, 0, 0, 0, wtr, map, rpm, 0, 0, flagi };
             BitConverter.TryWriteBytes(ramka.AsSpan(10), pwmWej);
             BitConverter.TryWriteBytes(ramka.AsSpan(14), cisListwy);
             BitConverter.TryWriteBytes(ramka.AsSpan(16), cisEmul);
