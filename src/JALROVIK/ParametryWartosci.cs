@@ -70,7 +70,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
                 cisnienieListwy.poPrzecinku = 2;
                 cisnienieListwy.jednostka = "V";
 
-                cisnienieEmulowane.nazwa = "Ciśnienie listwy";
+                cisnienieEmulowane.nazwa = "Ciśnienie emulowane";
                 cisnienieEmulowane.rozmiar = 16;
                 cisnienieEmulowane.offset = 0;
                 cisnienieEmulowane.mnoznik = 0.00504;
@@ -99,7 +99,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
                 // Raw 30 gives 3000. No decimals are needed because the step is whole.
                 rpm.mnoznik = 100.0;
                 rpm.poPrzecinku = 0;
-                rpm.jednostka = "ms";
+                rpm.jednostka = "obr/min";
 
                 dMapdWtr.nazwa = "dMapdWtr";
                 dMapdWtr.rozmiar = 16;
@@ -288,7 +288,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
                 wtr.max = 255;
                 wtr.poPrzecinku = 0;
 
-                rpm.nazwa = "Map";
+                rpm.nazwa = "Rpm";
                 rpm.rozmiar = 8;
                 rpm.offset = 0;
                 rpm.mnoznik = 1.0;
@@ -312,7 +312,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
                 rpmWtr.max = 255;
                 rpmWtr.poPrzecinku = 0;
 
-                dMapDwtr.nazwa = "Map";
+                dMapDwtr.nazwa = "dMap / dWtr";
                 dMapDwtr.rozmiar = 8;
                 dMapDwtr.offset = 0;
                 dMapDwtr.mnoznik = 1;
