@@ -899,7 +899,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
             delta_mRpmMap = (int)konfiguracja.mRpmMap - (int)(0.001 * offset * rpm / 128);
             konfiguracja.mRpmMap = (byte)MinMax(delta_mRpmMap, 0, 255);
 
-            delta_mRpmWtr = (int)konfiguracja.mRpmWtr - (int)(0.001 * offset * rpm * map / 128);
+            delta_mRpmWtr = (int)konfiguracja.mRpmWtr - (int)(0.001 * offset * rpm * wtr / 128);
             konfiguracja.mRpmWtr = (byte)MinMax(delta_mRpmWtr, 0, 255);
 
             delta_mdMapdWtr = (int)konfiguracja.mdMapdWtr + (int)(0.001 * offset * rpm * wtr / 128);
