@@ -546,6 +546,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
                 UstawNowaKonfiguracje();
                 PytanieOKonfiguracje();
             }
+            czyAutokalibracja = false;
             PostepKalibracji(ETAPY_KALIBRACJI.ETAP0, (int)postepEtapuKalibracji);
             etapKalibracji = (int)ETAPY_KALIBRACJI.ETAP0;
             czyKalibracja = false;
