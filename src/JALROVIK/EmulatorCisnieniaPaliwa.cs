@@ -897,7 +897,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
             delta_mRpm = (int)konfiguracja.mRpm - (int)(0.001 * offset * rpm);
             konfiguracja.mRpm = (byte)MinMax(delta_mRpm, 0, 255);
 
-            delta_mRpmMap = (int)konfiguracja.mRpmMap - (int)(0.001 * offset * rpm / 128);
+            delta_mRpmMap = (int)konfiguracja.mRpmMap - (int)(0.001 * offset * rpm * map / 128);
             konfiguracja.mRpmMap = (byte)MinMax(delta_mRpmMap, 0, 255);
 
             delta_mRpmWtr = (int)konfiguracja.mRpmWtr - (int)(0.001 * offset * rpm * wtr / 128);
