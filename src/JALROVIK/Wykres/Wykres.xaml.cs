@@ -191,7 +191,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK.Wykres
                 labelObroty.Content = (parametryBiezace.rpm * parametry.BiezaceEmuCisPaliwa.rpm.mnoznik).ToString() + " [rpm]";
                 labelObciazenie.Content = (parametryBiezace.map * parametry.BiezaceEmuCisPaliwa.map.mnoznik).ToString("0.00") + " [Bar]";
                 labelPWMWejsciowy.Content = (parametryBiezace.pwmWej * parametry.BiezaceEmuCisPaliwa.pwmWejsciowy.mnoznik).ToString("0.0") + " [%]";
-                labelPWMWyjsciowy.Content = (parametryBiezace.pwmWyj * parametry.BiezaceEmuCisPaliwa.pwmWejsciowy.mnoznik).ToString("0.0") + " [%]";
+                labelPWMWyjsciowy.Content = (parametryBiezace.pwmWyj * parametry.BiezaceEmuCisPaliwa.pwmWyjsciowy.mnoznik).ToString("0.0") + " [%]";
                 labelCzasWtrysku.Content = (parametryBiezace.wtr * parametry.BiezaceEmuCisPaliwa.wtr.mnoznik).ToString("0.0") + " [ms]";
 
 
