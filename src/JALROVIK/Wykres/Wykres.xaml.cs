@@ -259,10 +259,13 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK.Wykres
                 Point point2 = new Point(x, cisEmul);
                 Point point3 = new Point(x, cisListwy);
 
-                linia1.Stroke = brush;
+                // The first segments follow the colour only while they are the active ones.
+                if (CanvasWykres1.Children.Count == 1)
+                    linia1.Stroke = brush;
                 linia1.StrokeThickness = 1;
 
-                linia2.Stroke = brush2;
+                if (CanvasWykres2.Children.Count == 1)
+                    linia2.Stroke = brush2;
                 linia2.StrokeThickness = 1;
 
                 // Each received frame advances the plot by 2 pixels horizontally. The grid
