@@ -23,6 +23,8 @@ namespace EmulatorCisnieniaPaliwa
             this.urzadzenia = urzadzenia;
             // Device progress reaches this window only through this event.
             urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.PotwierdzenieRamkiFlash += new JALROVIK.EmulatorCisnieniaPaliwa.PotwierdzenieRamkiFlashDelegat(Urzadzenie_emulatorCisnieniaPaliwa_PotwierdzenieRamkiFlash);
+            // A closed window leaves the event, so the device does not keep it alive.
+            Closed += (s, e) => urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.PotwierdzenieRamkiFlash -= Urzadzenie_emulatorCisnieniaPaliwa_PotwierdzenieRamkiFlash;
 
             emulator = urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa;
 

@@ -310,9 +310,9 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
 
             double postepWgranaFirmware = ((double)flashcount / (double)(iloscPaczek + 2)) * 100;
 
-            // The event is raised without a null check, so a handler must be subscribed before
-            // flashing starts.
-            PotwierdzenieRamkiFlash((postepWgranaFirmware));
+            // With no window subscribed, for example after the info window closed during an
+            // upload, the progress goes nowhere.
+            PotwierdzenieRamkiFlash?.Invoke(postepWgranaFirmware);
             komunikacja.czyFlashDotarl = true;
 
             // Both flags are set on every acknowledgement. Komunikacja reads them to pace the next
