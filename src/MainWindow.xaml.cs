@@ -524,12 +524,12 @@ namespace EmulatorCisnieniaPaliwa
             }
             else
             {
-                // With no port chosen, a warning is shown but execution still reaches wykresStart
-                // below.
+                // With no port chosen, only a warning is shown.
                 if (wybranySerialPort == null)
                 {
                     MessageBox.Show("Wybierz port komunikacyjny (COM)", "Nie wybrano portu", MessageBoxButton.OK,
                         MessageBoxImage.Hand);
+                    return;
                 }
                 else
                 {
