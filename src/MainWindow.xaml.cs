@@ -494,9 +494,9 @@ namespace EmulatorCisnieniaPaliwa
                 radio.Name = "radio" + portName;
                 radio.Content = portName;
                 radio.Click += new RoutedEventHandler(Radio_Click);
-                // Hovering also preselects the last saved port, so Połącz works without an
-                // explicit choice if that port is still present.
-                if (Settings.Default.OstatniCOM == portName)
+                // Hovering also preselects the port already chosen, or else the last saved port, so
+                // Połącz works without an explicit choice if that port is still present.
+                if ((wybranySerialPort ?? Settings.Default.OstatniCOM) == portName)
                 {
                     radio.IsChecked = true;
                     wybranySerialPort = portName;
