@@ -515,7 +515,13 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
             postepEtapuKalibracji = 0;
             this.kalibracjaPompy.pwmMax = 0;
             this.kalibracjaPompy.pwmMin = 0;
+            bool czyJazda = etapKalibracji == (int)ETAPY_KALIBRACJI.ETAP4;
             PostepKalibracji((ETAPY_KALIBRACJI)etapKalibracji, (int)postepEtapuKalibracji);
+            // Cancel in the driving-stage prompt that this raises has already ended the calibration.
+            if (czyJazda && etapKalibracji != (int)ETAPY_KALIBRACJI.ETAP4)
+            {
+                return;
+            }
             if (etapKalibracji != (int)ETAPY_KALIBRACJI.ETAP4)
             {
                 etapKalibracji = (int)ETAPY_KALIBRACJI.ETAP1;

@@ -107,6 +107,23 @@ namespace EmulatorCisnieniaPaliwa.Tests
             Assert.False(b.Emulator.czyKalibracja);
         }
 
+        [Fact]
+        public void AnulowaniePierwszegoPytaniaKalibracjiWTrasieKonczyKalibracje()
+        {
+            using var b = new Stanowisko();
+            // Anuluj in the driving-stage prompt, as MainWindow answers it.
+            b.Emulator.PostepKalibracji += (etap, postep) =>
+            {
+                if (etap == ETAPY_KALIBRACJI.ETAP4)
+                    b.Emulator.ZakonczKalibracje();
+            };
+            b.Emulator.etapKalibracji = 4;
+            b.Emulator.RozpocznijKalibracje();
+
+            Assert.False(b.Emulator.czyKalibracja);
+            Assert.Equal(0, b.Emulator.etapKalibracji);
+        }
+
         [Theory]
         [InlineData(ETAPY_KALIBRACJI.ETAP1)]
         [InlineData(ETAPY_KALIBRACJI.ETAP2)]
