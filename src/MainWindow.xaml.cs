@@ -194,7 +194,7 @@ namespace EmulatorCisnieniaPaliwa
                             }
                             else                                                                        //wciśnięto anuluj
                             {
-                                urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.ZakonczKalibracje();
+                                buttonZakoncz_Click(this, null);
                             }
                         }
                         progressWolneObroty.Value = postepEtapu;
@@ -218,7 +218,7 @@ namespace EmulatorCisnieniaPaliwa
                                 }
                                 else                                                                        //wciśnięto anuluj
                                 {
-                                    urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.ZakonczKalibracje();
+                                    buttonZakoncz_Click(this, null);
                                 }
                             }
                         }
@@ -250,7 +250,7 @@ namespace EmulatorCisnieniaPaliwa
                                 }
                                 else                                                                        //wciśnięto anuluj
                                 {
-                                    urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.ZakonczKalibracje();
+                                    buttonZakoncz_Click(this, null);
                                 }
                             }
                         }
@@ -291,12 +291,12 @@ namespace EmulatorCisnieniaPaliwa
                             }
                             else                                                                        //wciśnięto anuluj
                             {
-                                urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.ZakonczKalibracje();
+                                buttonZakoncz_Click(this, null);
                             }
                         }
                             // Driving calibration has no percentage, so the bar only spins. It
                             // stops when calibration is finished or aborted.
-                            progressKalibracjaWTrasie.IsIndeterminate = true;
+                            progressKalibracjaWTrasie.IsIndeterminate = czyMogekolejnyEtap;
 						
                         break;
                     default:
