@@ -52,12 +52,20 @@ namespace EmulatorCisnieniaPaliwa
             if (Settings.Default.autoLaczenie)
             {
                 // Auto-connect reuses the last saved port with 19200 baud and odd parity, the same
-                // settings menuPolacz_Click uses, so both paths must be changed together.
-                urzadzenia.komunikacja.Polacz(Settings.Default.OstatniCOM, 19200, Parity.Odd);
-                // Continuous polling for current parameters starts right after opening the port;
-                // the charts are started afterwards so they have data to draw.
-                urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.CiaglePytanieOBiezaceStart(45);
-                wykresy.wykresStart();                                                                              //uruchom wykres po połączeniu
+                // settings menuPolacz_Click uses, so both paths must be changed together. A saved
+                // port that is gone or busy leaves the program unconnected.
+                try
+                {
+                    urzadzenia.komunikacja.Polacz(Settings.Default.OstatniCOM, 19200, Parity.Odd);
+                    // Continuous polling for current parameters starts right after opening the
+                    // port; the charts are started afterwards so they have data to draw.
+                    urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.CiaglePytanieOBiezaceStart(45);
+                    wykresy.wykresStart();                                                                          //uruchom wykres po połączeniu
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "Nie można otworzyć portu", MessageBoxButton.OK, MessageBoxImage.Hand);
+                }
                 checkAutomatyczneLaczenie.IsChecked = true;
             }
             else
@@ -533,10 +541,18 @@ namespace EmulatorCisnieniaPaliwa
                 }
                 else
                 {
-                    urzadzenia.komunikacja.Polacz(wybranySerialPort, 19200, Parity.Odd);
+                    try
+                    {
+                        urzadzenia.komunikacja.Polacz(wybranySerialPort, 19200, Parity.Odd);
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message, "Nie można otworzyć portu", MessageBoxButton.OK, MessageBoxImage.Hand);
+                        return;
+                    }
                     urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.CiaglePytanieOBiezaceStart(45);
-                    // The port is saved only after a connect attempt, so auto-connect at the next
-                    // start uses it.
+                    // The port is saved only once it has opened, so auto-connect at the next start
+                    // uses it.
                     Settings.Default.OstatniCOM = wybranySerialPort;
                     Settings.Default.Save();
                 }
