@@ -34,6 +34,8 @@ namespace EmulatorCisnieniaPaliwa
             urzadzenia = new JALROVIK.Urzadzenia();       
             // Device and link events are subscribed here; the handlers below marshal onto the UI
             // thread with Dispatcher.Invoke because the events can arrive from the serial side.
+            // The link handlers do not wait (InvokeAsync): the send tick raises that event while
+            // it holds the command queue, which a click on the UI thread may be waiting for.
             urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.OdbiorKonfiguracji +=
                         new EmulatorCisnieniaPaliwa.OdbiorKonfiguracjiDelegat(Urzadzenie_emulatorCisnieniaPaliwa_NaOdbiorKonfiguracji);
             urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.OdbiorParametrowBiezacych +=
@@ -150,7 +152,7 @@ namespace EmulatorCisnieniaPaliwa
         private void Komunikacja_ZmianaStatusuPolaczenia(bool czyPolaczony)                                      //zdarzenie wywoływane podczas zmiany połączenia
         {
             this.czyPolaczony = czyPolaczony;
-            Dispatcher.Invoke(() =>
+            Dispatcher.InvokeAsync(() =>
             {
                 // These header strings are fixed Polish text and are not taken from the language
                 // dictionary.

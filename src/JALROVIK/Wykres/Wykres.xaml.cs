@@ -364,7 +364,9 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK.Wykres
         /// </summary>
         private void Komunikacja_ZmianaStatusuPolaczenia(bool czyPolaczony)
         {
-            this.Dispatcher.Invoke(() =>
+            // Not waiting for the UI thread, as the send tick raises this while it holds the
+            // command queue.
+            this.Dispatcher.InvokeAsync(() =>
             {
                 if (czyPolaczony)
                 {
