@@ -131,10 +131,10 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                             // remains.
                             if (flash) {
                                 if (czyFlashDotarl) {
-                                    byte[] zestakuclinepomoc = kolejkaRozkazow[1];
+                                    byte[] ramkaFlash = kolejkaRozkazow[1];
                                     try {
                                         czyFlashDotarl = false;
-                                        serialPort.Write(zestakuclinepomoc, 0, zestakuclinepomoc.Length);
+                                        serialPort.Write(ramkaFlash, 0, ramkaFlash.Length);
                                         kolejkaRozkazow.RemoveAt(1);
                                         if (kolejkaRozkazow.Count == 1)
                                             flash = false;
