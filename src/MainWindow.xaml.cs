@@ -346,7 +346,7 @@ namespace EmulatorCisnieniaPaliwa
                 scrollBarRpmWtr.Value = konfiguracja.mRpmWtr;
                 scrollBarWtr.Value = konfiguracja.mWtr;
                 scrollBarZrodlaSygnalow.Value = konfiguracja.zrodla;
-                scrollBarZwlodaWylaczenia.Value = konfiguracja.zwokaWylaczenie;
+                scrollBarZwlodaWylaczenia.Value = konfiguracja.zwlokaWylaczenie;
                 scrollBarCisnienieZadane.Value = konfiguracja.cisnienieZadane;
                 scrollBardMapdWtr.Value = konfiguracja.mdMapdWtr;
 
@@ -743,7 +743,7 @@ namespace EmulatorCisnieniaPaliwa
                 mouseDown = false;
                 if (urzadzenia != null)
                 {
-                    urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.konfiguracja.zwokaWylaczenie = (byte)sb.Value;
+                    urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.konfiguracja.zwlokaWylaczenie = (byte)sb.Value;
                     urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.UstawNowaKonfiguracje();
                 }
             }

@@ -466,7 +466,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
             ustawienia.pwmWyjsciowe = ramka.stalePwm * parametryWartosci.UstawieniaEmuCisPaliwa.czuloscPompy.mnoznik;
             ustawienia.pwmMax = ramka.pwmMax * parametryWartosci.UstawieniaEmuCisPaliwa.pwmMax.mnoznik;
             ustawienia.pwmMin = ramka.pwmMin * parametryWartosci.UstawieniaEmuCisPaliwa.pwmMin.mnoznik;
-            ustawienia.zwlokaWylaczenia = ramka.zwokaWylaczenie * parametryWartosci.UstawieniaEmuCisPaliwa.zwlokaWylaczenia.mnoznik;
+            ustawienia.zwlokaWylaczenia = ramka.zwlokaWylaczenie * parametryWartosci.UstawieniaEmuCisPaliwa.zwlokaWylaczenia.mnoznik;
             return ustawienia;
         }
 
@@ -499,7 +499,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
             ustawienia.stalePwm = (ushort)(ramka.pwmWyjsciowe / parametryWartosci.UstawieniaEmuCisPaliwa.czuloscPompy.mnoznik);
             ustawienia.pwmMax = (ushort)(ramka.pwmMax / parametryWartosci.UstawieniaEmuCisPaliwa.pwmMax.mnoznik);
             ustawienia.pwmMin = (ushort)(ramka.pwmMin / parametryWartosci.UstawieniaEmuCisPaliwa.pwmMin.mnoznik);
-            ustawienia.zwokaWylaczenie = (byte)(ramka.zwlokaWylaczenia / parametryWartosci.UstawieniaEmuCisPaliwa.zwlokaWylaczenia.mnoznik);
+            ustawienia.zwlokaWylaczenie = (byte)(ramka.zwlokaWylaczenia / parametryWartosci.UstawieniaEmuCisPaliwa.zwlokaWylaczenia.mnoznik);
 
             return ustawienia;
         }

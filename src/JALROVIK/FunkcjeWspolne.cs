@@ -92,9 +92,9 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
         {
             // Pinned so the GC cannot move the array while it is being read.
             System.Runtime.InteropServices.GCHandle gch = System.Runtime.InteropServices.GCHandle.Alloc(bytes, System.Runtime.InteropServices.GCHandleType.Pinned);
-            T fileContextObj = (T)System.Runtime.InteropServices.Marshal.PtrToStructure(gch.AddrOfPinnedObject(), typeof(T));
+            T struktura = (T)System.Runtime.InteropServices.Marshal.PtrToStructure(gch.AddrOfPinnedObject(), typeof(T));
             gch.Free();
-            return fileContextObj;
+            return struktura;
         }
 
         public void wgrajFirmware()

@@ -82,7 +82,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
         public struct __PlikObrazu {
             public unsafe fixed byte naglowek[16];
             public __InformacjeSoftwareRamka informacje;
-            public byte[] firmaware;
+            public byte[] firmware;
             public unsafe fixed byte suma_md5[16];
         }
 
@@ -95,7 +95,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
             public UInt16 cisnienieZadane;
             public byte odswiezaniePwm, czuloscPompy;
             public UInt16 stalePwm, pwmMax, pwmMin;
-            public byte zwokaWylaczenie;
+            public byte zwlokaWylaczenie;
 
             /// <summary>
             /// Boxing this copies the struct, so the bytes reflect the fields at the moment of the

@@ -55,7 +55,7 @@ namespace EmulatorCisnieniaPaliwa.Stubs
             {
                 emuZal = 1, dzielnikRpm = 2, progRpm = 20, mPompy = 128, offsetPompy = 1024,
                 cisnienieZadane = 600, odswiezaniePwm = 10, czuloscPompy = 50,
-                stalePwm = 512, pwmMax = 900, pwmMin = 100, zwokaWylaczenie = 20
+                stalePwm = 512, pwmMax = 900, pwmMin = 100, zwlokaWylaczenie = 20
             };
         }
 
