@@ -938,18 +938,18 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
 
 
             byte[] buforPliku = File.ReadAllBytes(sciezkaPliku);
-            byte[] miejscePrzeznaczeniaFirmware = new byte[16];
-            byte[] miejscePrzeznaczeniaInfo = new byte[43];
+            byte[] naglowekObrazu = new byte[16];
+            byte[] informacjeObrazu = new byte[43];
             byte[] dataFirmware = new byte[buforPliku.Length - 16 - 43 - 16];
-            byte[] dataCrcFirmware = new byte[16];
+            byte[] sumaMd5Obrazu = new byte[16];
 
-            Array.Copy(buforPliku, 0, miejscePrzeznaczeniaFirmware, 0, 16);
-            Array.Copy(buforPliku, 16, miejscePrzeznaczeniaInfo, 0, 43);
+            Array.Copy(buforPliku, 0, naglowekObrazu, 0, 16);
+            Array.Copy(buforPliku, 16, informacjeObrazu, 0, 43);
             Array.Copy(buforPliku, 16 + 43, dataFirmware, 0, dataFirmware.Length);
-            Array.Copy(buforPliku, 16 + 43 + dataFirmware.Length, dataCrcFirmware, 0, 16);
+            Array.Copy(buforPliku, 16 + 43 + dataFirmware.Length, sumaMd5Obrazu, 0, 16);
 
-            string wersja = System.Text.Encoding.Default.GetString(miejscePrzeznaczeniaFirmware);
-            StrukturyDanych.__InformacjeSoftwareRamka strukturaWersja = funkcjeWspolne.ZTablicyDanychDoStruktury<StrukturyDanych.__InformacjeSoftwareRamka>(miejscePrzeznaczeniaInfo);
+            string wersja = System.Text.Encoding.Default.GetString(naglowekObrazu);
+            StrukturyDanych.__InformacjeSoftwareRamka strukturaWersja = funkcjeWspolne.ZTablicyDanychDoStruktury<StrukturyDanych.__InformacjeSoftwareRamka>(informacjeObrazu);
             if (komunikacja.bootloader)
             {
                 // The page geometry comes from the last HWINFO reply, so PytanieOUrzadzenie must
