@@ -620,10 +620,9 @@ namespace EmulatorCisnieniaPaliwa
         private void button2_Click(object sender, RoutedEventArgs e)
         {
             //jeżeli wysłalismy całość pliku zmień stan flagi oraz przejdź do programu.
-            byte[] arraySegment = new byte[256];
             if (i < urzadzenia.komunikacja.nowyFirmware.Count)
             {
-                arraySegment = urzadzenia.komunikacja.nowyFirmware[i];
+                byte[] arraySegment = urzadzenia.komunikacja.nowyFirmware[i];
                 urzadzenia.komunikacja.serialPort.Write(arraySegment, 0, arraySegment.Length);
             }
             if (i == urzadzenia.komunikacja.nowyFirmware.Count)
@@ -646,15 +645,12 @@ namespace EmulatorCisnieniaPaliwa
         /// </summary>
         private void scrollBarDzielnikRPM_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
             mouseDown = true;
         }
 
         private void scrollBarDzielnikRPM_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
+            ScrollBar sb = (ScrollBar)sender;
             if (mouseDown)
             {
                 mouseDown = false;
@@ -669,8 +665,7 @@ namespace EmulatorCisnieniaPaliwa
 
         private void scrollBarDzielnikRPM_Scroll(object sender, ScrollEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
+            ScrollBar sb = (ScrollBar)sender;
             labelDzielnikRPM.Content = (int)(sb.Value);
         }
 
@@ -678,23 +673,19 @@ namespace EmulatorCisnieniaPaliwa
         {
             if (urzadzenia != null)
             {
-                ScrollBar sb = new ScrollBar();
-                sb = (ScrollBar)sender;
+                ScrollBar sb = (ScrollBar)sender;
                 labelDzielnikRPM.Content = (int)(sb.Value);
             }
         }
 
         private void scrollBarProgRPM_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
             mouseDown = true;
         }
 
         private void scrollBarProgRPM_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
+            ScrollBar sb = (ScrollBar)sender;
             if (mouseDown)
             {
                 mouseDown = false;
@@ -708,11 +699,10 @@ namespace EmulatorCisnieniaPaliwa
 
         private void scrollBarProgRPM_Scroll(object sender, ScrollEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
+            ScrollBar sb = (ScrollBar)sender;
             // The label shows the raw value times the scale factor from ParametryWartosci. For
             // example, with a factor of 0.02 a raw 128 is shown as 2.56 [V].
-            labelProgRPM.Content = ((double)sb.Value * parametry.UstawieniaEmuCisPaliwa.progRPM.mnoznik).ToString("0.00") + " [V]";
+            labelProgRPM.Content = (sb.Value * parametry.UstawieniaEmuCisPaliwa.progRPM.mnoznik).ToString("0.00") + " [V]";
         }
 
         private void scrollBarProgRPM_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -721,23 +711,19 @@ namespace EmulatorCisnieniaPaliwa
             // urzadzenia exists.
             if (urzadzenia != null)
             {
-                ScrollBar sb = new ScrollBar();
-                sb = (ScrollBar)sender;
-                labelProgRPM.Content = ((double)sb.Value * parametry.UstawieniaEmuCisPaliwa.progRPM.mnoznik).ToString("0.00") + " [V]";
+                ScrollBar sb = (ScrollBar)sender;
+                labelProgRPM.Content = (sb.Value * parametry.UstawieniaEmuCisPaliwa.progRPM.mnoznik).ToString("0.00") + " [V]";
             }
         }
 
         private void scrollBarZwlodaWylaczenia_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
             mouseDown = true;
         }
 
         private void scrollBarZwlodaWylaczenia_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
+            ScrollBar sb = (ScrollBar)sender;
             if (mouseDown)
             {
                 mouseDown = false;
@@ -751,32 +737,27 @@ namespace EmulatorCisnieniaPaliwa
 
         private void scrollBarZwlodaWylaczenia_Scroll(object sender, ScrollEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
-            labelZwlokaWylaczenia.Content = ((double)sb.Value * parametry.UstawieniaEmuCisPaliwa.zwlokaWylaczenia.mnoznik).ToString("0.00") + " [s]";
+            ScrollBar sb = (ScrollBar)sender;
+            labelZwlokaWylaczenia.Content = (sb.Value * parametry.UstawieniaEmuCisPaliwa.zwlokaWylaczenia.mnoznik).ToString("0.00") + " [s]";
         }
 
         private void scrollBarZwlodaWylaczenia_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             if (urzadzenia != null)
             {
-                ScrollBar sb = new ScrollBar();
-                sb = (ScrollBar)sender;
-                labelZwlokaWylaczenia.Content = ((double)sb.Value * parametry.UstawieniaEmuCisPaliwa.zwlokaWylaczenia.mnoznik).ToString("0.00") + " [s]";
+                ScrollBar sb = (ScrollBar)sender;
+                labelZwlokaWylaczenia.Content = (sb.Value * parametry.UstawieniaEmuCisPaliwa.zwlokaWylaczenia.mnoznik).ToString("0.00") + " [s]";
             }
         }
 
         private void scrollBarCisnienieZadane_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
             mouseDown = true;
         }
 
         private void scrollBarCisnienieZadane_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
+            ScrollBar sb = (ScrollBar)sender;
             if (mouseDown)
             {
                 mouseDown = false;
@@ -790,32 +771,27 @@ namespace EmulatorCisnieniaPaliwa
 
         private void scrollBarCisnienieZadane_Scroll(object sender, ScrollEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
-            label5CisnienieZadane.Content = ((double)sb.Value * parametry.UstawieniaEmuCisPaliwa.cisnienieZadane.mnoznik).ToString("0.00") + " [V]";
+            ScrollBar sb = (ScrollBar)sender;
+            label5CisnienieZadane.Content = (sb.Value * parametry.UstawieniaEmuCisPaliwa.cisnienieZadane.mnoznik).ToString("0.00") + " [V]";
         }
 
         private void scrollBarCisnienieZadane_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             if (urzadzenia != null)
             {
-                ScrollBar sb = new ScrollBar();
-                sb = (ScrollBar)sender;
-                label5CisnienieZadane.Content = ((double)sb.Value * parametry.UstawieniaEmuCisPaliwa.cisnienieZadane.mnoznik).ToString("0.00") + " [V]";
+                ScrollBar sb = (ScrollBar)sender;
+                label5CisnienieZadane.Content = (sb.Value * parametry.UstawieniaEmuCisPaliwa.cisnienieZadane.mnoznik).ToString("0.00") + " [V]";
             }
         }
 
         private void scrollBarOdswiezaniePWM_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
             mouseDown = true;
         }
 
         private void scrollBarOdswiezaniePWM_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
+            ScrollBar sb = (ScrollBar)sender;
             if (mouseDown)
             {
                 mouseDown = false;
@@ -829,8 +805,7 @@ namespace EmulatorCisnieniaPaliwa
 
         private void scrollBarOdswiezaniePWM_Scroll(object sender, ScrollEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
+            ScrollBar sb = (ScrollBar)sender;
             // The value is cast to int before scaling, so the label drops fractions of the slider
             // value.
             labelOdswiezaniePWM.Content = ((int)sb.Value * parametry.UstawieniaEmuCisPaliwa.odswiezaniePWM.mnoznik).ToString() + " [ms]";
@@ -840,23 +815,19 @@ namespace EmulatorCisnieniaPaliwa
         {
             if (urzadzenia != null)
             {
-                ScrollBar sb = new ScrollBar();
-                sb = (ScrollBar)sender;
+                ScrollBar sb = (ScrollBar)sender;
                 labelOdswiezaniePWM.Content = ((int)sb.Value * parametry.UstawieniaEmuCisPaliwa.odswiezaniePWM.mnoznik).ToString() + " [ms]";
             }
         }
 
         private void scrollBarCzuloscPompy_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
             mouseDown = true;
         }
 
         private void scrollBarCzuloscPompy_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
+            ScrollBar sb = (ScrollBar)sender;
             if (mouseDown)
             {
                 mouseDown = false;
@@ -870,8 +841,7 @@ namespace EmulatorCisnieniaPaliwa
 
         private void scrollBarCzuloscPompy_Scroll(object sender, ScrollEventArgs e)
         {
-            ScrollBar sb = new ScrollBar();
-            sb = (ScrollBar)sender;
+            ScrollBar sb = (ScrollBar)sender;
             labelCzuloscPompy.Content = ((int)sb.Value * parametry.UstawieniaEmuCisPaliwa.czuloscPompy.mnoznik);
         }
 
@@ -879,8 +849,7 @@ namespace EmulatorCisnieniaPaliwa
         {
             if (urzadzenia != null)
             {
-                ScrollBar sb = new ScrollBar();
-                sb = (ScrollBar)sender;
+                ScrollBar sb = (ScrollBar)sender;
                 labelCzuloscPompy.Content = ((int)sb.Value * parametry.UstawieniaEmuCisPaliwa.czuloscPompy.mnoznik);
             }
         }
