@@ -116,7 +116,7 @@ namespace EmulatorCisnieniaPaliwa
              
         }
 
-        private void button_Click(object sender, RoutedEventArgs e)
+        private void buttonFlashDotarl_Click(object sender, RoutedEventArgs e)
         {
             urzadzenia.komunikacja.czyFlashDotarl = true;
         }
@@ -174,7 +174,7 @@ namespace EmulatorCisnieniaPaliwa
 
         }
 
-        private void button_Click_2(object sender, RoutedEventArgs e)
+        private void buttonZamknij_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
         }

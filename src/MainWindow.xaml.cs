@@ -24,7 +24,7 @@ namespace EmulatorCisnieniaPaliwa
         private bool czyPolaczony = false;                                                                          //zmienna używana jako informacja zwrotna dla połączenia, wymagana w interakcji z przyciskiem
         private string wybranySerialPort = null;                                                                    //informacja o porcie komunikacyjnym zapamiętywana jest tutaj
         bool czyMogekolejnyEtap = false;
-        int i = 0;
+        int numerPaczkiFirmware = 0;
         bool mouseDown = false;
         #region Tworzenie programu
 
@@ -397,7 +397,7 @@ namespace EmulatorCisnieniaPaliwa
 
         }
 
-        private void button_Click_1(object sender, RoutedEventArgs e)
+        private void buttonLoop_Click(object sender, RoutedEventArgs e)
         {
             urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.TestLoop();
         }
@@ -477,7 +477,7 @@ namespace EmulatorCisnieniaPaliwa
             urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.UstawNowaKonfiguracje();
         }
 
-        private void zakonczMenuProgrm_Click(object sender, RoutedEventArgs e)
+        private void zakonczMenuProgram_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }
@@ -604,33 +604,34 @@ namespace EmulatorCisnieniaPaliwa
             info.ShowDialog();
         }
 
-        private void button_Click(object sender, RoutedEventArgs e)
+        private void buttonBootloader_Click(object sender, RoutedEventArgs e)
         {
             urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.PrzejdzWBootloader();
         }
 
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void buttonProgram_Click(object sender, RoutedEventArgs e)
         {
             urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.PrzejdzWProgram();
         }
         /// <summary>
-        /// Each click sends the next firmware block in nowyFirmware by index i. The click after the
-        /// last block clears flash and tells the device to switch to the program.
+        /// Each click sends the next firmware block in nowyFirmware, counted by numerPaczkiFirmware.
+        /// The click after the last block clears flash and tells the device to switch to the
+        /// program.
         /// </summary>
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void buttonPaczkaFirmware_Click(object sender, RoutedEventArgs e)
         {
             //jeżeli wysłalismy całość pliku zmień stan flagi oraz przejdź do programu.
-            if (i < urzadzenia.komunikacja.nowyFirmware.Count)
+            if (numerPaczkiFirmware < urzadzenia.komunikacja.nowyFirmware.Count)
             {
-                byte[] arraySegment = urzadzenia.komunikacja.nowyFirmware[i];
+                byte[] arraySegment = urzadzenia.komunikacja.nowyFirmware[numerPaczkiFirmware];
                 urzadzenia.komunikacja.serialPort.Write(arraySegment, 0, arraySegment.Length);
             }
-            if (i == urzadzenia.komunikacja.nowyFirmware.Count)
+            if (numerPaczkiFirmware == urzadzenia.komunikacja.nowyFirmware.Count)
             {
                 urzadzenia.komunikacja.flash = false;
                 urzadzenia.Urzadzenie_emulatorCisnieniaPaliwa.PrzejdzWProgram();
             }
-            i++;
+            numerPaczkiFirmware++;
         }
 
         private void MenuItem_Click(object sender, RoutedEventArgs e)

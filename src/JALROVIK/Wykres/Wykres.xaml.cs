@@ -102,7 +102,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK.Wykres
 
         }
 
-        private void button_Click_1(object sender, RoutedEventArgs e)
+        private void buttonReset_Click(object sender, RoutedEventArgs e)
         {
             // Handlers are detached before the canvases are rebuilt, so a frame arriving during
             // the reset cannot write into a half-cleared chart. They are attached again at the
@@ -490,7 +490,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK.Wykres
 
         }
 
-        private void button_Click(object sender, RoutedEventArgs e)
+        private void buttonResetPowiekszenia_Click(object sender, RoutedEventArgs e)
         {
             // Setting the slider back to 1 removes the zoom through slider_ValueChanged.
             slider.Value = 1;
