@@ -250,9 +250,9 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
         /// <param name="ramka">Drugi element ramki zawiera informację o poleceniu na podstawie, którego podejmowana jest reakcja.</param>
         public void OdczytajDane(byte[] ramka)
         {
-            ROZKAZ rozkaz = (ROZKAZ)ramka[1];
+            ROZKAZ rozkaz = (ROZKAZ)ramka[(int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_ROZKAZ];
             byte[] dane = new byte[ramka.Length - 10];
-            Buffer.BlockCopy(ramka, 10, dane, 0, dane.Length);
+            Buffer.BlockCopy(ramka, (int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_DANE, dane, 0, dane.Length);
 
             switch (rozkaz)
             {

@@ -10,9 +10,9 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
         /// </summary>
         public byte[] dekodujDane(byte[] ramka)
         {
-            int j = 10;
-            byte d = ramka[8];
-            for (int i = 0; i < ramka[4] - 10; i++)
+            int j = (int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_DANE;
+            byte d = ramka[(int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_LOSOWY];
+            for (int i = 0; i < ramka[(int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_DLUGOSC] - 10; i++)
             {
                 // Keep the still-encoded byte, because the next key is derived from it.
                 byte t = (byte)(ramka[j + i]);
@@ -25,8 +25,8 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
 
         public byte[] kodujDane(byte[] ramka)
         {
-            int j = 10;
-            byte d = ramka[8];
+            int j = (int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_DANE;
+            byte d = ramka[(int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_LOSOWY];
             byte[] bytes = new byte[10];
             Array.Copy(ramka, 0, bytes, 0, 10);
             StrukturyDanych.NaglowekRamki naglowekRamki = ZTablicyDanychDoStruktury<StrukturyDanych.NaglowekRamki>(bytes);

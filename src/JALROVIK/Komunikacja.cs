@@ -254,14 +254,14 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                 return;
 
             // na jakim bajcie dlugosc ramki
-            int bajtDlugosciRamki = 4;
+            int bajtDlugosciRamki = (int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_DLUGOSC;
             // na jakim bajcie urzadzenie typ
-            int bajtUrzadzenia = 3;
-            int poczatekRamkiSystemkow = 0x55;
+            int bajtUrzadzenia = (int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_ODBIORCA;
+            int poczatekRamkiSystemkow = (int)Definicje.KOM_ZNAK_START;
 
-            // 1 is the value this tool writes into nadawca, so only frames addressed back to it
+            // This tool writes KOM_RAMKA_ID_PC into nadawca, so only frames addressed back to it
             // are accepted.
-            int urzadzenieRamkiSystemkow = 1;
+            int urzadzenieRamkiSystemkow = (int)NADAWCA_ODBIORCA.KOM_RAMKA_ID_PC;
 
             // Rozlacz can close the port on another thread after the IsOpen check; the tick then
             // ends as if the port had been closed before it.
@@ -301,7 +301,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
 
             // For a frame that starts correctly but is addressed elsewhere, only its 10 header
             // bytes are dropped here.
-            if (calaRamka[0] == poczatekRamkiSystemkow && calaRamka[3] != urzadzenieRamkiSystemkow) {
+            if (calaRamka[0] == poczatekRamkiSystemkow && calaRamka[bajtUrzadzenia] != urzadzenieRamkiSystemkow) {
                 byte[] tempRamka = new byte[calaRamka.Length - 10];
                 System.Buffer.BlockCopy(calaRamka, 10, tempRamka, 0, tempRamka.Length);
                 calaRamka = new byte[tempRamka.Length];
@@ -404,7 +404,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                 wyslanaRamka = tRamka;
 
             wyslanaRamka = funkcjeWspolne.kodujDane(wyslanaRamka);
-            wyslanaRamka[9] = funkcjeWspolne.zwrocSumeKontrolna(wyslanaRamka);
+            wyslanaRamka[(int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_SUMA] = funkcjeWspolne.zwrocSumeKontrolna(wyslanaRamka);
             
             lock (kolejkaRozkazow) {
                 kolejkaRozkazow.Add(wyslanaRamka);
@@ -431,7 +431,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
 
             wyslanaRamka = funkcjeWspolne.kodujDane(wyslanaRamka);
 
-            wyslanaRamka[9] = funkcjeWspolne.zwrocSumeKontrolna(wyslanaRamka);
+            wyslanaRamka[(int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_SUMA] = funkcjeWspolne.zwrocSumeKontrolna(wyslanaRamka);
             lock (kolejkaRozkazow) {
                 kolejkaRozkazow.Add(wyslanaRamka);
             }
@@ -442,8 +442,8 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
             // losowy bajt, kladziemy zeby sie seria nie powtorzyla
             int losowy = lLosowa.Next(0, 255);
 
-            naglowekRamki.start = 0x55;
-            naglowekRamki.nadawca = 1;
+            naglowekRamki.start = (byte)Definicje.KOM_ZNAK_START;
+            naglowekRamki.nadawca = (byte)NADAWCA_ODBIORCA.KOM_RAMKA_ID_PC;
             naglowekRamki.odbiorca = (byte)odbiorca;
             naglowekRamki.status = 0;
             naglowekRamki.sesja = 0;
@@ -498,7 +498,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                 wyslanaRamka = tRamka;
 
             wyslanaRamka = funkcjeWspolne.kodujDane(wyslanaRamka);
-            wyslanaRamka[9] = funkcjeWspolne.zwrocSumeKontrolna(wyslanaRamka);
+            wyslanaRamka[(int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_SUMA] = funkcjeWspolne.zwrocSumeKontrolna(wyslanaRamka);
 
             serialPort.Write(wyslanaRamka, 0, wyslanaRamka.Length);
         }
@@ -514,7 +514,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
         private void rozpoznajUrzadzenie(byte[] ramka) {
             // Byte 2 is nadawca. Only frames from KOM_RAMKA_ID_EMU_PMP are passed on; all others
             // are dropped.
-            switch (ramka[2]) {
+            switch (ramka[(int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_NADAWCA]) {
                 case (byte)NADAWCA_ODBIORCA.KOM_RAMKA_ID_ROZGL:
                     break;
                 case (byte)NADAWCA_ODBIORCA.KOM_RAMKA_ID_PC:
