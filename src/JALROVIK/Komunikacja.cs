@@ -100,7 +100,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
 
                     try {
                         serialPort.Write(tempRozkaz, 0, tempRozkaz.Length);
-                    } catch (Exception e) {
+                    } catch (Exception) {
                         ZmianaStatusuPolaczenia(false);
                         timerOdczytBuffora.Dispose();
                         timerWysylanie.Dispose();
@@ -117,7 +117,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                             czyWyslany = true;
                             czyOdebrany = false;
                             czyPierwszy = false;
-                        } catch (Exception e){   
+                        } catch (Exception) {
                             ZmianaStatusuPolaczenia(false);
                             timerOdczytBuffora.Dispose();
                             timerWysylanie.Dispose();
@@ -138,7 +138,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                                         kolejkaRozkazow.RemoveAt(1);
                                         if (kolejkaRozkazow.Count == 1)
                                             flash = false;
-                                    } catch (Exception e) {
+                                    } catch (Exception) {
                                         czyFlashDotarl = true;
                                     }
                                 }
@@ -164,14 +164,14 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                                 }
                                 // After the removal above the queue may hold only slot 0, in which
                                 // case nothing is sent here.
-                                if (kolejkaRozkazow.Count > 1 & czyWysylac) {
+                                if (kolejkaRozkazow.Count > 1 && czyWysylac) {
                                     byte[] tempRozkaz = kolejkaRozkazow[1];
                                     try {
                                         czyWysylac = false;
                                         czyOdebrany = false;
                                         czyWyslany = true;
                                         serialPort.Write(tempRozkaz, 0, tempRozkaz.Length);
-                                    } catch (Exception e) {
+                                    } catch (Exception) {
                                         ZmianaStatusuPolaczenia(false);
                                         timerOdczytBuffora.Dispose();
                                         timerWysylanie.Dispose();
@@ -287,10 +287,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                 calaRamka = new byte[0];
             }
 
-            byte[] temp = new byte[calaRamka.Length + odebraneBajty.Length];
-            temp = funkcjeWspolne.polaczoneRamki(calaRamka, odebraneBajty);
-            calaRamka = new byte[temp.Length];
-            calaRamka = temp;
+            calaRamka = funkcjeWspolne.polaczoneRamki(calaRamka, odebraneBajty);
 
             dlugoscCalejRamki = calaRamka.Length;
 
@@ -304,7 +301,6 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
             if (calaRamka[0] == poczatekRamkiSystemkow && calaRamka[bajtUrzadzenia] != urzadzenieRamkiSystemkow) {
                 byte[] tempRamka = new byte[calaRamka.Length - 10];
                 System.Buffer.BlockCopy(calaRamka, 10, tempRamka, 0, tempRamka.Length);
-                calaRamka = new byte[tempRamka.Length];
                 calaRamka = tempRamka;
             }
 
@@ -329,12 +325,10 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
 
                 if (resztaRamki != 0) {
                     System.Buffer.BlockCopy(calaRamka, tRamka, resztaTempRamki, 0, resztaRamki);
-                    calaRamka = new byte[resztaRamki];
                     calaRamka = resztaTempRamki;
                 }
 
                 if (resztaRamki == 0) {
-                    calaRamka = null;
                     calaRamka = new byte[0];
                 }
 
@@ -355,7 +349,6 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                     if (calaRamka[i] == poczatekRamkiSystemkow && calaRamka[bajtUrzadzenia + i] == urzadzenieRamkiSystemkow) {
                         byte[] tempRamka = new byte[calaRamka.Length - i];
                         System.Buffer.BlockCopy(calaRamka, i, tempRamka, 0, tempRamka.Length);
-                        calaRamka = new byte[tempRamka.Length];
                         calaRamka = tempRamka;
                         break;
                     }
@@ -366,7 +359,6 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                     if (calaRamka[i] == poczatekRamkiSystemkow) {
                         byte[] tempRamka = new byte[calaRamka.Length - i];
                         System.Buffer.BlockCopy(calaRamka, i, tempRamka, 0, tempRamka.Length);
-                        calaRamka = new byte[tempRamka.Length];
                         calaRamka = tempRamka;
                         break;
                     }
