@@ -308,7 +308,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
         {
             flashcount++;
 
-            double postepWgranaFirmware = ((double)flashcount / (double)(iloscPaczek + 2)) * 100;
+            double postepWgranaFirmware = ((double)flashcount / (iloscPaczek + 2)) * 100;
 
             // With no window subscribed, for example after the info window closed during an
             // upload, the progress goes nowhere.
@@ -597,7 +597,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
             sumaCisnien += parametryBiezaceRamka.cisListwy;
             iloscPomiarow++;
             kalibracjaPompy.srednieCisnienieWolneObroty = (ushort)(sumaCisnien / iloscPomiarow);
-            postepEtapuKalibracji = ((double)iloscPomiarow / (double)CZAS_POMIARU_NA_WOLNYCH_OBROTACH) * 100;
+            postepEtapuKalibracji = ((double)iloscPomiarow / CZAS_POMIARU_NA_WOLNYCH_OBROTACH) * 100;
             PostepKalibracji((ETAPY_KALIBRACJI)etapKalibracji, (int)postepEtapuKalibracji);
             // iloscPomiarow is reset here because stage 2 counts from zero with the same field.
             if (iloscPomiarow >= CZAS_POMIARU_NA_WOLNYCH_OBROTACH)
@@ -632,7 +632,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
             }
 
             iloscPomiarow++;
-            postepEtapuKalibracji = ((double)iloscPomiarow / (double)CZAS_POMIARU_PRZEGAZOWANIE_AUTA) * 100;
+            postepEtapuKalibracji = ((double)iloscPomiarow / CZAS_POMIARU_PRZEGAZOWANIE_AUTA) * 100;
             PostepKalibracji((ETAPY_KALIBRACJI)etapKalibracji, (int)postepEtapuKalibracji);
             // Equality is enough here, because the counter rises by one per frame and is reset on
             // switching.
@@ -761,7 +761,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
                 UstawienieDynamikiPompy();
                 postepWykonania = (CZAS_KALIBRACJI_POMPY_PWM_MAX_MIN * 2) + CZAS_POMIEDZY_PWM_MAX_MIN;
                 // At the final frame this gives 310/310 = 100 % before the stage switch.
-                postepEtapuKalibracji = ((double)iloscPomiarow / (double)postepWykonania) * 100;
+                postepEtapuKalibracji = ((double)iloscPomiarow / postepWykonania) * 100;
                 PostepKalibracji((ETAPY_KALIBRACJI)etapKalibracji, (int)postepEtapuKalibracji);
                 etapKalibracji = (int)ETAPY_KALIBRACJI.ETAP4;
                 // Emulation is switched on and the configuration written again, after
@@ -776,7 +776,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
                 postepWykonania = (CZAS_KALIBRACJI_POMPY_PWM_MAX_MIN * 2) + CZAS_POMIEDZY_PWM_MAX_MIN;
                 // Progress is computed from the count before the increment, so frame 0 reports 0
                 // %.
-                postepEtapuKalibracji = ((double)iloscPomiarow / (double)postepWykonania) * 100;
+                postepEtapuKalibracji = ((double)iloscPomiarow / postepWykonania) * 100;
                 PostepKalibracji((ETAPY_KALIBRACJI)etapKalibracji, (int)postepEtapuKalibracji);
                 iloscPomiarow++;
             }
@@ -788,12 +788,12 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
         /// </summary>
         private void UstawienieDynamikiPompy()
         {
-            double mnoznik = (double)kalibracjaPompy.srednieCisnieniePwmMax - (double)kalibracjaPompy.srednieCisnieniePwmMin;
+            double mnoznik = kalibracjaPompy.srednieCisnieniePwmMax - kalibracjaPompy.srednieCisnieniePwmMin;
             // The denominator is at least DELTA_MIN (250) once stage 2 has run DopasowanieMinMax.
-            mnoznik = mnoznik / ((double)kalibracjaPompy.pwmMax - (double)kalibracjaPompy.pwmMin);
+            mnoznik = mnoznik / (kalibracjaPompy.pwmMax - kalibracjaPompy.pwmMin);
 
-            double offset = (double)kalibracjaPompy.srednieCisnieniePwmMax;
-            offset = offset - (double)(mnoznik * kalibracjaPompy.pwmMax);
+            double offset = kalibracjaPompy.srednieCisnieniePwmMax;
+            offset = offset - mnoznik * kalibracjaPompy.pwmMax;
             // The 1024 bias lets negative intercepts down to −1024 be stored in an unsigned field.
             offset = offset + 1024;
 
@@ -824,11 +824,11 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
             konfiguracja.offsetPompy = (ushort)offset;
             // The correction factors are zeroed, so autocalibration in stage 4 starts from the
             // pure linear pump characteristic. The target pressure becomes the idle-speed average.
-            konfiguracja.mMap = (byte)0;
-            konfiguracja.mWtr = (byte)0;
-            konfiguracja.mRpm = (byte)0;
-            konfiguracja.mRpmMap = (byte)0;
-            konfiguracja.mRpmWtr = (byte)0;
+            konfiguracja.mMap = 0;
+            konfiguracja.mWtr = 0;
+            konfiguracja.mRpm = 0;
+            konfiguracja.mRpmMap = 0;
+            konfiguracja.mRpmWtr = 0;
             konfiguracja.cisnienieZadane = kalibracjaPompy.srednieCisnienieWolneObroty;
             UstawNowaKonfiguracje();
             PytanieOKonfiguracje();
@@ -879,7 +879,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
             wtr = parametryBiezaceRamka.wtr;
 
             // While wtr is 0 and pominCutOff is set, no correction is made.
-            if (wtr == 0 && konfiguracja.pominCutOff == (byte)1) return false;
+            if (wtr == 0 && konfiguracja.pominCutOff == 1) return false;
 
             offset = parametryBiezaceRamka.cisListwy;
             // Error = rail pressure − emulated pressure in raw units. Positive means the rail is
@@ -888,28 +888,28 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
 
             // The offset moves by 10 % of the error, truncated toward zero. An error of 50 raises
             // it by 5, while an error of 9 changes nothing.
-            delta_offsetPompy = (int)konfiguracja.offsetPompy + (int)(0.1 * offset);
+            delta_offsetPompy = konfiguracja.offsetPompy + (int)(0.1 * offset);
             konfiguracja.offsetPompy = (ushort)MinMax(delta_offsetPompy, 0, 2048);
 
             // Each factor moves by 0.001 × error × its signal and is clamped to a byte. The
             // rpm-based cross terms are further divided by 128. mdMapdWtr is the only one changed
             // in the same direction as offsetPompy.
-            delta_mMap = (int)konfiguracja.mMap - (int)(0.001 * offset * map);
+            delta_mMap = konfiguracja.mMap - (int)(0.001 * offset * map);
             konfiguracja.mMap = (byte)MinMax(delta_mMap, 0, 255);
 
-            delta_mWtr = (int)konfiguracja.mWtr - (int)(0.001 * offset * wtr);
+            delta_mWtr = konfiguracja.mWtr - (int)(0.001 * offset * wtr);
             konfiguracja.mWtr = (byte)MinMax(delta_mWtr, 0, 255);
 
-            delta_mRpm = (int)konfiguracja.mRpm - (int)(0.001 * offset * rpm);
+            delta_mRpm = konfiguracja.mRpm - (int)(0.001 * offset * rpm);
             konfiguracja.mRpm = (byte)MinMax(delta_mRpm, 0, 255);
 
-            delta_mRpmMap = (int)konfiguracja.mRpmMap - (int)(0.001 * offset * rpm * map / 128);
+            delta_mRpmMap = konfiguracja.mRpmMap - (int)(0.001 * offset * rpm * map / 128);
             konfiguracja.mRpmMap = (byte)MinMax(delta_mRpmMap, 0, 255);
 
-            delta_mRpmWtr = (int)konfiguracja.mRpmWtr - (int)(0.001 * offset * rpm * wtr / 128);
+            delta_mRpmWtr = konfiguracja.mRpmWtr - (int)(0.001 * offset * rpm * wtr / 128);
             konfiguracja.mRpmWtr = (byte)MinMax(delta_mRpmWtr, 0, 255);
 
-            delta_mdMapdWtr = (int)konfiguracja.mdMapdWtr + (int)(0.001 * offset * rpm * wtr / 128);
+            delta_mdMapdWtr = konfiguracja.mdMapdWtr + (int)(0.001 * offset * rpm * wtr / 128);
             konfiguracja.mdMapdWtr = (byte)MinMax(delta_mdMapdWtr, 0, 255);
 
             UstawNowaKonfiguracje();

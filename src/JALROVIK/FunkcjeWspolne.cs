@@ -15,7 +15,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
             for (int i = 0; i < ramka[(int)POZYCJA_BAJTU_W_RAMCE.KOM_RAMKA_DLUGOSC] - 10; i++)
             {
                 // Keep the still-encoded byte, because the next key is derived from it.
-                byte t = (byte)(ramka[j + i]);
+                byte t = ramka[j + i];
                 ramka[j + i] = (byte)((ramka[j + i] << 1) | (ramka[j + i] >> 7));
                 ramka[j + i] = (byte)(ramka[j + i] ^ (d * 179 + i + 107));
                 d = t;

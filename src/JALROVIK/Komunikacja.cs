@@ -537,7 +537,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
             }
         }
 
-        public Object ObjektEmulatoraCisnieniaPaliwa() {
+        public EmulatorCisnieniaPaliwa ObjektEmulatoraCisnieniaPaliwa() {
             return emulator;
         }
     }

@@ -9,7 +9,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
         /// </summary>
         public Urzadzenia() {
             komunikacja = new Komunikacja();
-            Urzadzenie_emulatorCisnieniaPaliwa = (EmulatorCisnieniaPaliwa)komunikacja.ObjektEmulatoraCisnieniaPaliwa();
+            Urzadzenie_emulatorCisnieniaPaliwa = komunikacja.ObjektEmulatoraCisnieniaPaliwa();
         }
 
         public void zmienParametry(int liczba, string napis) {
