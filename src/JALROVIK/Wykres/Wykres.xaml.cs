@@ -179,8 +179,6 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK.Wykres
             cisListwy = -(parametryBiezace.cisListwy * mnoznik * parametry.BiezaceEmuCisPaliwa.cisnienieListwy.mnoznik) +400;
             
 
-            ScaleTransform st = new ScaleTransform();
-
             // Invoke blocks the calling thread until the UI work finishes, because the frame event
             // can arrive off the UI thread. Every canvas and label change below must stay inside
             // this delegate.
@@ -431,7 +429,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK.Wykres
 
             for (int i = 0; i < ile; i++)
             {
-                double aa = i * coIlePodzialka;
+                double polozenieX = i * coIlePodzialka;
 
 
 
@@ -448,7 +446,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK.Wykres
                 path1.Opacity = 0.4;
                 path1.StrokeDashArray = DoubleCollection.Parse("8,4");
                 path1.HorizontalAlignment = HorizontalAlignment.Left;
-                path1.Margin = new Thickness(aa, 0, 0, 0);
+                path1.Margin = new Thickness(polozenieX, 0, 0, 0);
                 gridWykres.Children.Add(path1);
             }
 
@@ -462,19 +460,16 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK.Wykres
 
 
 
-            ScaleTransform scaleTransformX = new ScaleTransform();
             ScaleTransform scaleTransformY = new ScaleTransform();
 
 
-            scaleTransformX.ScaleX = slider.Value;
             // ValueChanged can fire from the slider's initial Value during InitializeComponent,
             // before the later named elements exist. The null checks cover that case.
             if (CanvasWykres1 != null)
             {
                 labelPowiekszenie.SetResourceReference(ContentControl.ContentProperty, "oscZoom");
                 labelPowiekszenie.Content += " " + slider.Value.ToString("0.0") + "x";
-                // Only the Y scale is applied to the canvases. scaleTransformX is built but never
-                // assigned to anything.
+                // Only the Y scale is applied to the canvases.
                 scaleTransformY.ScaleY = slider.Value;
 
                 gridWykres.Width = gridWykres.RenderSize.Width;
