@@ -32,9 +32,9 @@ namespace EmulatorCisnieniaPaliwa
             // window still opens.
             try
             {
-                labelDataKompilacjiWartosc.Content = emulator.infoOsoftware.dataKompilacji().ToString();
+                labelDataKompilacjiWartosc.Content = emulator.infoOSoftware.dataKompilacji().ToString();
 
-                labelWersjaFirmwareWartosc.Content = emulator.infoOsoftware.wersjaFirmware();
+                labelWersjaFirmwareWartosc.Content = emulator.infoOSoftware.wersjaFirmware();
             }
             catch (Exception) { }
 
@@ -49,8 +49,8 @@ namespace EmulatorCisnieniaPaliwa
             if(cultureName!=null)
             Thread.CurrentThread.CurrentCulture= new CultureInfo(cultureName);
             ResourceDictionary rd = new ResourceDictionary();
-            var kulutra = Thread.CurrentThread.CurrentCulture.ToString();
-            if (kulutra == "en-US")
+            var kultura = Thread.CurrentThread.CurrentCulture.ToString();
+            if (kultura == "en-US")
             {
                 rd.Source = new Uri("..\\Languages\\English.xaml", UriKind.Relative);
             }

@@ -208,7 +208,7 @@ namespace EmulatorCisnieniaPaliwa
                             }
                         }
                         progressWolneObroty.Value = postepEtapu;
-                        labelWolne.Content = Resources["iddleSpeed"] + ": " + postepEtapu.ToString() + "%";
+                        labelWolne.Content = Resources["idleSpeed"] + ": " + postepEtapu.ToString() + "%";
                         // Reaching 100% closes this stage and at once asks to start the rev-up
                         // stage. The flag is reset first, so the inner check always passes.
                         if (postepEtapu == 100)
@@ -346,7 +346,7 @@ namespace EmulatorCisnieniaPaliwa
                 scrollBarRpmWtr.Value = konfiguracja.mRpmWtr;
                 scrollBarWtr.Value = konfiguracja.mWtr;
                 scrollBarZrodlaSygnalow.Value = konfiguracja.zrodla;
-                scrollBarZwlodaWylaczenia.Value = konfiguracja.zwlokaWylaczenie;
+                scrollBarZwlokaWylaczenia.Value = konfiguracja.zwlokaWylaczenie;
                 scrollBarCisnienieZadane.Value = konfiguracja.cisnienieZadane;
                 scrollBardMapdWtr.Value = konfiguracja.mdMapdWtr;
 
@@ -717,12 +717,12 @@ namespace EmulatorCisnieniaPaliwa
             }
         }
 
-        private void scrollBarZwlodaWylaczenia_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void scrollBarZwlokaWylaczenia_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             mouseDown = true;
         }
 
-        private void scrollBarZwlodaWylaczenia_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void scrollBarZwlokaWylaczenia_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             ScrollBar sb = (ScrollBar)sender;
             if (mouseDown)
@@ -736,13 +736,13 @@ namespace EmulatorCisnieniaPaliwa
             }
         }
 
-        private void scrollBarZwlodaWylaczenia_Scroll(object sender, ScrollEventArgs e)
+        private void scrollBarZwlokaWylaczenia_Scroll(object sender, ScrollEventArgs e)
         {
             ScrollBar sb = (ScrollBar)sender;
             labelZwlokaWylaczenia.Content = (sb.Value * parametry.UstawieniaEmuCisPaliwa.zwlokaWylaczenia.mnoznik).ToString("0.00") + " [s]";
         }
 
-        private void scrollBarZwlodaWylaczenia_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        private void scrollBarZwlokaWylaczenia_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             if (urzadzenia != null)
             {
@@ -773,7 +773,7 @@ namespace EmulatorCisnieniaPaliwa
         private void scrollBarCisnienieZadane_Scroll(object sender, ScrollEventArgs e)
         {
             ScrollBar sb = (ScrollBar)sender;
-            label5CisnienieZadane.Content = (sb.Value * parametry.UstawieniaEmuCisPaliwa.cisnienieZadane.mnoznik).ToString("0.00") + " [V]";
+            labelCisnienieZadane.Content = (sb.Value * parametry.UstawieniaEmuCisPaliwa.cisnienieZadane.mnoznik).ToString("0.00") + " [V]";
         }
 
         private void scrollBarCisnienieZadane_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -781,7 +781,7 @@ namespace EmulatorCisnieniaPaliwa
             if (urzadzenia != null)
             {
                 ScrollBar sb = (ScrollBar)sender;
-                label5CisnienieZadane.Content = (sb.Value * parametry.UstawieniaEmuCisPaliwa.cisnienieZadane.mnoznik).ToString("0.00") + " [V]";
+                labelCisnienieZadane.Content = (sb.Value * parametry.UstawieniaEmuCisPaliwa.cisnienieZadane.mnoznik).ToString("0.00") + " [V]";
             }
         }
 

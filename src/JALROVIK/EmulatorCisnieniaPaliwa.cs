@@ -18,7 +18,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
         public StrukturyDanych parametry;
         private ParametryWartosci parametryWartosci;
         public StrukturyDanych.EmulatoraCisnieniaPaliwa_Konfiguracja konfiguracja;
-        public StrukturyDanych.__InformacjeSoftwareRamka infoOsoftware;
+        public StrukturyDanych.__InformacjeSoftwareRamka infoOSoftware;
         public StrukturyDanych.__InformacjeBootloaderRamka infoOHardware;
         public StrukturyDanych.__EmulatoraCisnieniaPaliwa_ParametryBiezaceRamka parametryBiezaceRamka;
 
@@ -371,7 +371,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK
         /// </summary>
         private void AktualizujInformacjeOSoftware(byte[] dane)
         {
-            infoOsoftware = funkcjeWspolne.ZTablicyDanychDoStruktury<StrukturyDanych.__InformacjeSoftwareRamka>(dane);
+            infoOSoftware = funkcjeWspolne.ZTablicyDanychDoStruktury<StrukturyDanych.__InformacjeSoftwareRamka>(dane);
             komunikacja.czyOdebrany = true;
 
         }

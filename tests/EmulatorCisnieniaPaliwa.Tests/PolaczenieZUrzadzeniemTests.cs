@@ -50,8 +50,8 @@ namespace EmulatorCisnieniaPaliwa.Tests
             Assert.Equal(b.urzadzenie.konfiguracja.ToBytes(), b.Emulator.konfiguracja.ToBytes());
             Assert.Equal(256, b.Emulator.infoOHardware.bootloader_wielkosc_strony);
             Assert.Equal(64, b.Emulator.infoOHardware.bootloader_ilosc_stron);
-            Assert.Equal("1.4.12", b.Emulator.infoOsoftware.wersjaFirmware());
-            Assert.Equal(new DateTime(2024, 5, 17), b.Emulator.infoOsoftware.dataKompilacji());
+            Assert.Equal("1.4.12", b.Emulator.infoOSoftware.wersjaFirmware());
+            Assert.Equal(new DateTime(2024, 5, 17), b.Emulator.infoOSoftware.dataKompilacji());
         }
 
         [Fact]

@@ -72,7 +72,7 @@ namespace EmulatorCisnieniaPaliwa.Tests
         /// </summary>
         public void CzekajNaStart()
         {
-            Czekaj(() => Emulator.infoOsoftware.program_major != 0, "the start sequence");
+            Czekaj(() => Emulator.infoOSoftware.program_major != 0, "the start sequence");
         }
 
         /// <summary>
