@@ -623,8 +623,8 @@ namespace EmulatorCisnieniaPaliwa
             //jeżeli wysłalismy całość pliku zmień stan flagi oraz przejdź do programu.
             if (numerPaczkiFirmware < urzadzenia.komunikacja.nowyFirmware.Count)
             {
-                byte[] arraySegment = urzadzenia.komunikacja.nowyFirmware[numerPaczkiFirmware];
-                urzadzenia.komunikacja.serialPort.Write(arraySegment, 0, arraySegment.Length);
+                byte[] paczkaFirmware = urzadzenia.komunikacja.nowyFirmware[numerPaczkiFirmware];
+                urzadzenia.komunikacja.serialPort.Write(paczkaFirmware, 0, paczkaFirmware.Length);
             }
             if (numerPaczkiFirmware == urzadzenia.komunikacja.nowyFirmware.Count)
             {
