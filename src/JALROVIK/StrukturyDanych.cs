@@ -140,6 +140,9 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
             public byte rpm;
             public UInt16 dMapWtr;
             private byte osiemBitow;
+            private void UstawBit(int bit, byte value) {
+                osiemBitow = (byte)((osiemBitow & ~(1 << bit)) | ((value & 0x01) << bit));
+            }
             public byte zawor {
                 get {
                     // Each flag reads and writes one bit of osiemBitow, from bit 0 (zawor) up to bit
@@ -148,7 +151,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                     return (byte)(osiemBitow & 0x01);
                 }
                 set {
-                    osiemBitow = (byte)((osiemBitow & ~0x01) | (value & 0x01));
+                    UstawBit(0, value);
                 }
             }
             public byte pompa {
@@ -156,7 +159,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                     return (byte)((osiemBitow >> 1) & 0x01);
                 }
                 set {
-                    osiemBitow = (byte)((osiemBitow & ~(1 << 1)) | ((value & 0x01) << 1));
+                    UstawBit(1, value);
                 }
             }
             public byte emulacja {
@@ -164,7 +167,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                     return (byte)((osiemBitow >> 2) & 0x01);
                 }
                 set {
-                    osiemBitow = (byte)((osiemBitow & ~(1 << 2)) | ((value & 0x01) << 2));
+                    UstawBit(2, value);
                 }
             }
             public byte emulacjaWymuszona {
@@ -172,7 +175,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                     return (byte)((osiemBitow >> 3) & 0x01);
                 }
                 set {
-                    osiemBitow = (byte)((osiemBitow & ~(1 << 3)) | ((value & 0x01) << 3));
+                    UstawBit(3, value);
                 }
             }
             public byte kalibracjaPompy {
@@ -180,7 +183,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                     return (byte)((osiemBitow >> 4) & 0x01);
                 }
                 set {
-                    osiemBitow = (byte)((osiemBitow & ~(1 << 4)) | ((value & 0x01) << 4));
+                    UstawBit(4, value);
                 }
             }
             public byte kalibracja {
@@ -188,7 +191,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                     return (byte)((osiemBitow >> 5) & 0x01);
                 }
                 set {
-                    osiemBitow = (byte)((osiemBitow & ~(1 << 5)) | ((value & 0x01) << 5));
+                    UstawBit(5, value);
                 }
             }
             public byte test {
@@ -196,7 +199,7 @@ namespace EmulatorCisnieniaPaliwa.JALROVIK {
                     return (byte)((osiemBitow >> 6) & 0x01);
                 }
                 set {
-                    osiemBitow = (byte)((osiemBitow & ~(1 << 6)) | ((value & 0x01) << 6));
+                    UstawBit(6, value);
                 }
             }
 
